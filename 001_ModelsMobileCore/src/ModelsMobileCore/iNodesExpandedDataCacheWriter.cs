@@ -1,0 +1,11 @@
+namespace ModelsMobileCore
+{
+    public interface INodesExpandedDataCacheWriter
+    {
+        /// <summary>
+        /// Disk cache for expanded-node state, read back with GetFromDisk.
+        /// </summary>
+        void WriteToDisk(NodesExpandedPackage inspectionsForListPackage);
+        NodesExpandedPackage GetFromDisk();
+    }
+}
