@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ProtoBuf;
 using System;
+using System.Linq;
 
 namespace ModelsMobileCoreProtobuf
 {
@@ -50,6 +51,17 @@ namespace ModelsMobileCoreProtobuf
 
 		[ProtoMember(3)]
 		public List<JSONNodeWithData> NodesWithData { get; set; }
+
+		/// <summary>
+		/// A deep copy: it shares no list, entry or photo with this one.
+		/// </summary>
+		public JSONInspectionData Clone()
+		{
+			var copy = (JSONInspectionData)MemberwiseClone();
+			copy.CustomNotesWithData = CustomNotesWithData?.Select(c => c.Clone()).ToList();
+			copy.NodesWithData = NodesWithData?.Select(n => n.Clone()).ToList();
+			return copy;
+		}
 	}
 
 	[Serializable]
@@ -111,6 +123,13 @@ namespace ModelsMobileCoreProtobuf
 
 		[ProtoMember(16)]
 		public List<JSONPhoto> Photos { get; set; }
+
+		public JSONNodeWithData Clone()
+		{
+			var copy = (JSONNodeWithData)MemberwiseClone();
+			copy.Photos = Photos?.Select(p => p.Clone()).ToList();
+			return copy;
+		}
 	}
 
 	[Serializable]
@@ -192,6 +211,13 @@ namespace ModelsMobileCoreProtobuf
 		/// </summary>
 		[ProtoMember(24)]
 		public string Implications { get; set; }
+
+		public JSONCustomNoteWithData Clone()
+		{
+			var copy = (JSONCustomNoteWithData)MemberwiseClone();
+			copy.Photos = Photos?.Select(p => p.Clone()).ToList();
+			return copy;
+		}
 	}
 
 	[Serializable]
@@ -213,6 +239,13 @@ namespace ModelsMobileCoreProtobuf
 
 		[ProtoMember(5)]
 		public bool IsDirty { get; set; }
+
+		public JSONPhoto Clone()
+		{
+			var copy = (JSONPhoto)MemberwiseClone();
+			copy.Photo = (byte[])Photo?.Clone();
+			return copy;
+		}
 	}
 
 	[Serializable]

@@ -419,5 +419,13 @@ namespace ModelsMobileCore
             return photoCount;
         }
 
+        /// <summary>
+        /// The entries of one task, time, location or cost list, in their sort order.
+        /// </summary>
+        public static List<JSONTaskTimeLocCostListItem> GetAllListItemsForType(this List<JSONTaskTimeLocCostListItem> list, JSONTaskTimeLocCostListTypeID listTypeID)
+        {
+            return list.Where(i => i.ListTypeID == listTypeID).OrderBy(i => i.SortOrder).ToList();
+        }
+
     }
 }

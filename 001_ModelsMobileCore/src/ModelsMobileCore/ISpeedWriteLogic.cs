@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using ModelsMobileCoreProtobuf;
-using models.Protobuf;
 
 namespace ModelsMobileCore
 {
     public interface ISpeedWriteLogic
     {
+        /// <summary>
+        /// Each method takes the app object; where given, the inspection ID selects the inspection.
+        /// </summary>
         List<MobileQuickViewItem> GetFilteredRequiredNodeItems(iHorizonMobileApp app, List<MobileRequiredNode> reqNodes);
 
         List<MobileRequiredNode> GetAllFixedAndSortedMissingRequiredNodes(iHorizonMobileApp app, int inspectionID);

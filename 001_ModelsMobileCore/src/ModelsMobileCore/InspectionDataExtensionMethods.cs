@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ModelsMobileCoreProtobuf;
-using InspectionDataCacheModels;
 using ModelsMobileCore;
 using System.Diagnostics.Contracts;
 

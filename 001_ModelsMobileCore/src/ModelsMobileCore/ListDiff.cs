@@ -99,11 +99,4 @@ namespace ModelsMobileCore
             }
         }
     }
-
-    public enum ListDiffActionType
-    {
-        Update = 0,
-        Add = 1,
-        Remove = 2,
-    }
 }

@@ -1,0 +1,10 @@
+namespace ModelsMobileCore
+{
+    public class Enums
+    {
+        public enum Classification
+        {
+            Photos = 3
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ModelsMobileCore
+{
+    public class UserInfo
+    {
+    }
+}
