@@ -67,7 +67,7 @@ namespace ModelsMobileCore
                             nodeTags.AppendFormat(divwithindenttemplate, String.Format("System ID: {0}", nodeData.ClientSideNodeWithDataID.ToString()));
                         }
 
-                        parentstructure.FullyResolvedDisplayPath = Regex.Replace(nodeTags.ToString(), "<div></div>", String.Empty);
+                        parentstructure.FullyResolvedDisplayPath = Regex.Replace(nodeTags.ToString(), "<div class='i'></div>", String.Empty);
                         if (parentstructure.FullyResolvedDisplayPath.Trim().Length > 0)
                         {
                             // The outer 'w' div is what the stylesheet's "div.w div.i" and "div.w
@@ -106,7 +106,7 @@ namespace ModelsMobileCore
                             customNoteTags.AppendFormat(divwithindenttemplate, String.Format("System ID: {0}", customNoteData.ClientSideCustomNotesWithDataID.ToString()));
                         }
 
-                        parentstructure.FullyResolvedDisplayPath = Regex.Replace(customNoteTags.ToString(), "<div></div>", String.Empty);
+                        parentstructure.FullyResolvedDisplayPath = Regex.Replace(customNoteTags.ToString(), "<div class='i'></div>", String.Empty);
                         if (parentstructure.FullyResolvedDisplayPath.Trim().Length > 0)
                         {
                             parentstructure.FullyResolvedDisplayPath = string.Format(divwithbottommargintemplateReverse, parentstructure.FullyResolvedDisplayPath);

@@ -50,7 +50,7 @@ namespace ModelsMobileCore
                             bool hasOverlapWithExisting = false;
                             foreach (MatchedStringRange range in rangeList)
                             {
-                                if (range.Start < newRange.EndOrLen && newRange.Start < range.EndOrLen)
+                                if (range.Start < newRange.EndOrLen && newRange.Start < range.Start + range.EndOrLen)
                                 {
                                     hasOverlapWithExisting = true;
                                     break;
