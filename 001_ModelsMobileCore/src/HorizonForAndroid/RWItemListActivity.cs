@@ -128,7 +128,7 @@ namespace HorizonForAndroid
                 // This merges the node's predefined drop-down items and custom notes, each ordered
                 // by SortOrder, with the entries already saved for this inspection. The result
                 // becomes the row list.
-                _items = _app.DataCache.InspectionData.MergeExistingDataSelections(_items,
+                _items = _items.MergeExistingDataSelections(
                                             _app.RWContext.CategoryID,
                                             _app.RWContext.ClassificationID,
                                             _app.RWContext.NodeID,
