@@ -625,7 +625,7 @@ namespace HorizonForAndroid
 
                 DeleteAllLocalDiskCachesForRefresh();
 
-                SetContentView(Resource.Layout.home);
+                SetContentView(Resource.Layout.Home);
 
                 RunStartupRoutine();
             }

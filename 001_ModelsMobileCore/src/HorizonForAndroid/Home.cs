@@ -6,24 +6,17 @@ using Android.Support.V4.Widget;
 using Android.Support.V7.App;
 using ModelsMobileCore;
 using ModelsMobileCoreProtobuf;
-using static EncryptedSettingKeys;
-using HorizonForAndroidServices;
-using static HorizonForAndroidServices.HorizonForAndroidService;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Java.Lang;
-using ModelsMobileCoreEntities;
-using Teleriffic;
 using TinyMessenger;
 using System;
 using System.Threading.Tasks;
 using System.Diagnostics;
 using Android.Content.Res;
 using ServiceStack;
-using ModelsMobileCores;
 using ServiceStack.Text;
-using ModelsMobileCoreRequests;
 
 namespace HorizonForAndroid
 {

@@ -5,6 +5,373 @@ namespace HorizonForAndroid {
 	
 	public partial class Resource {
 		
+		public partial class Drawable
+		{
+			
+			// aapt resource value: 0x7f070000
+			public const int cloud_stacked = 2131165184;
+			
+			// aapt resource value: 0x7f070001
+			public const int cloud_up = 2131165185;
+			
+			// aapt resource value: 0x7f070002
+			public const int ic_cloud = 2131165186;
+			
+			// aapt resource value: 0x7f070003
+			public const int Logo = 2131165187;
+			
+			static Drawable()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Drawable()
+			{
+			}
+		}
+		
+		public partial class Id
+		{
+			
+			// aapt resource value: 0x7f080000
+			public const int bgListView = 2131230720;
+			
+			// aapt resource value: 0x7f080001
+			public const int categoryDisplayText = 2131230721;
+			
+			// aapt resource value: 0x7f080002
+			public const int categoryListItems = 2131230722;
+			
+			// aapt resource value: 0x7f080003
+			public const int categorySubText = 2131230723;
+			
+			// aapt resource value: 0x7f080004
+			public const int classButtonPosition1 = 2131230724;
+			
+			// aapt resource value: 0x7f080005
+			public const int classButtonPosition2 = 2131230725;
+			
+			// aapt resource value: 0x7f080006
+			public const int classButtonPosition3 = 2131230726;
+			
+			// aapt resource value: 0x7f080007
+			public const int clearButton = 2131230727;
+			
+			// aapt resource value: 0x7f080008
+			public const int clearSearchButton = 2131230728;
+			
+			// aapt resource value: 0x7f080009
+			public const int homeListView = 2131230729;
+			
+			// aapt resource value: 0x7f08000a
+			public const int iconInspectionCloud = 2131230730;
+			
+			// aapt resource value: 0x7f08000b
+			public const int imageViewPhoto = 2131230731;
+			
+			// aapt resource value: 0x7f08000c
+			public const int imgItemSelectedIndicator = 2131230732;
+			
+			// aapt resource value: 0x7f08000d
+			public const int itemListItems = 2131230733;
+			
+			// aapt resource value: 0x7f08000e
+			public const int itemNoteAndPhotoCountDisplay = 2131230734;
+			
+			// aapt resource value: 0x7f08000f
+			public const int listView = 2131230735;
+			
+			// aapt resource value: 0x7f080010
+			public const int loginbutton = 2131230736;
+			
+			// aapt resource value: 0x7f080011
+			public const int logoImageView = 2131230737;
+			
+			// aapt resource value: 0x7f080012
+			public const int menu_item_downloadwo = 2131230738;
+			
+			// aapt resource value: 0x7f080013
+			public const int menu_item_get_templates = 2131230739;
+			
+			// aapt resource value: 0x7f080014
+			public const int menu_item_nav = 2131230740;
+			
+			// aapt resource value: 0x7f080015
+			public const int menu_item_pay_invoice = 2131230741;
+			
+			// aapt resource value: 0x7f080016
+			public const int menu_item_previewpdf = 2131230742;
+			
+			// aapt resource value: 0x7f080017
+			public const int menu_item_push_syncNow = 2131230743;
+			
+			// aapt resource value: 0x7f080018
+			public const int menu_item_search = 2131230744;
+			
+			// aapt resource value: 0x7f080019
+			public const int menu_item_set_title_page_photo = 2131230745;
+			
+			// aapt resource value: 0x7f08001a
+			public const int menu_item_speedwrite = 2131230746;
+			
+			// aapt resource value: 0x7f08001b
+			public const int menuitem_htmllogging = 2131230747;
+			
+			// aapt resource value: 0x7f08001c
+			public const int menuitem_nav_autosync = 2131230748;
+			
+			// aapt resource value: 0x7f08001d
+			public const int menuitem_printdocument = 2131230749;
+			
+			// aapt resource value: 0x7f08001e
+			public const int menuitem_refresh2 = 2131230750;
+			
+			// aapt resource value: 0x7f08001f
+			public const int menuitem_sendemail = 2131230751;
+			
+			// aapt resource value: 0x7f080020
+			public const int menuitem_sentdata = 2131230752;
+			
+			// aapt resource value: 0x7f080021
+			public const int menuitem_sync = 2131230753;
+			
+			// aapt resource value: 0x7f080022
+			public const int message = 2131230754;
+			
+			// aapt resource value: 0x7f080023
+			public const int nextButton = 2131230755;
+			
+			// aapt resource value: 0x7f080024
+			public const int nodeDisplayText = 2131230756;
+			
+			// aapt resource value: 0x7f080025
+			public const int nodeSubText = 2131230757;
+			
+			// aapt resource value: 0x7f080026
+			public const int noteEditAddToBottomLine = 2131230758;
+			
+			// aapt resource value: 0x7f080027
+			public const int noteEditCost = 2131230759;
+			
+			// aapt resource value: 0x7f080028
+			public const int noteEditDeleteButton = 2131230760;
+			
+			// aapt resource value: 0x7f080029
+			public const int noteEditGalleryButton = 2131230761;
+			
+			// aapt resource value: 0x7f08002a
+			public const int noteEditImplications = 2131230762;
+			
+			// aapt resource value: 0x7f08002b
+			public const int noteEditItemName = 2131230763;
+			
+			// aapt resource value: 0x7f08002c
+			public const int noteEditLocation = 2131230764;
+			
+			// aapt resource value: 0x7f08002d
+			public const int noteEditModelNumber = 2131230765;
+			
+			// aapt resource value: 0x7f08002e
+			public const int noteEditNote = 2131230766;
+			
+			// aapt resource value: 0x7f08002f
+			public const int noteEditPhotoButton = 2131230767;
+			
+			// aapt resource value: 0x7f080030
+			public const int noteEditPhotoCount = 2131230768;
+			
+			// aapt resource value: 0x7f080031
+			public const int noteEditSaveButton = 2131230769;
+			
+			// aapt resource value: 0x7f080032
+			public const int noteEditSerialNumber = 2131230770;
+			
+			// aapt resource value: 0x7f080033
+			public const int noteEditTask = 2131230771;
+			
+			// aapt resource value: 0x7f080034
+			public const int noteEditTime = 2131230772;
+			
+			// aapt resource value: 0x7f080035
+			public const int password = 2131230773;
+			
+			// aapt resource value: 0x7f080036
+			public const int pointerButton = 2131230774;
+			
+			// aapt resource value: 0x7f080037
+			public const int pointerSizeButton = 2131230775;
+			
+			// aapt resource value: 0x7f080038
+			public const int recommendationSaveToBottomLineCheckbox = 2131230776;
+			
+			// aapt resource value: 0x7f080039
+			public const int recommendationTimeCost1 = 2131230777;
+			
+			// aapt resource value: 0x7f08003a
+			public const int recommendationTimeCost2 = 2131230778;
+			
+			// aapt resource value: 0x7f08003b
+			public const int recommendationTimeLoc1 = 2131230779;
+			
+			// aapt resource value: 0x7f08003c
+			public const int recommendationTimeLoc2 = 2131230780;
+			
+			// aapt resource value: 0x7f08003d
+			public const int recommendationTimeLoc3 = 2131230781;
+			
+			// aapt resource value: 0x7f08003e
+			public const int recommendationTimeTask = 2131230782;
+			
+			// aapt resource value: 0x7f08003f
+			public const int recommendationTimeType = 2131230783;
+			
+			// aapt resource value: 0x7f080040
+			public const int RWSearchAllItemsListItem_Display = 2131230784;
+			
+			// aapt resource value: 0x7f080041
+			public const int RWSpeedWrite_ContinueBtn = 2131230785;
+			
+			// aapt resource value: 0x7f080042
+			public const int RWSpeedWrite_CurrentPositionLbl = 2131230786;
+			
+			// aapt resource value: 0x7f080043
+			public const int RWSpeedWrite_MissingCountLbl = 2131230787;
+			
+			// aapt resource value: 0x7f080044
+			public const int RWSpeedWrite_NextBtn = 2131230788;
+			
+			// aapt resource value: 0x7f080045
+			public const int RWSpeedWrite_PrevBtn = 2131230789;
+			
+			// aapt resource value: 0x7f080046
+			public const int RWSpeedWrite_SelectedItemsList = 2131230790;
+			
+			// aapt resource value: 0x7f080047
+			public const int saveAndCloseButton = 2131230791;
+			
+			// aapt resource value: 0x7f080048
+			public const int saveToDiskButton = 2131230792;
+			
+			// aapt resource value: 0x7f080049
+			public const int searchText = 2131230793;
+			
+			// aapt resource value: 0x7f08004a
+			public const int searchTextVoiceImageViewButton = 2131230794;
+			
+			// aapt resource value: 0x7f08004b
+			public const int startTime = 2131230795;
+			
+			// aapt resource value: 0x7f08004c
+			public const int templateListView = 2131230796;
+			
+			// aapt resource value: 0x7f08004d
+			public const int text1 = 2131230797;
+			
+			// aapt resource value: 0x7f08004e
+			public const int textInspectionDescription = 2131230798;
+			
+			// aapt resource value: 0x7f08004f
+			public const int titlebarCatClass = 2131230799;
+			
+			// aapt resource value: 0x7f080050
+			public const int txt_notedefheader = 2131230800;
+			
+			// aapt resource value: 0x7f080051
+			public const int username = 2131230801;
+			
+			static Id()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Id()
+			{
+			}
+		}
+		
+		public partial class Layout
+		{
+			
+			// aapt resource value: 0x7f0b0000
+			public const int annotate_photo_editor = 2131427328;
+			
+			// aapt resource value: 0x7f0b0001
+			public const int category_list_row_item = 2131427329;
+			
+			// aapt resource value: 0x7f0b0002
+			public const int download_progress_dialog = 2131427330;
+			
+			// aapt resource value: 0x7f0b0003
+			public const int Home = 2131427331;
+			
+			// aapt resource value: 0x7f0b0004
+			public const int list = 2131427332;
+			
+			// aapt resource value: 0x7f0b0005
+			public const int list_item_home = 2131427333;
+			
+			// aapt resource value: 0x7f0b0006
+			public const int ListItemViewForItemRow = 2131427334;
+			
+			// aapt resource value: 0x7f0b0007
+			public const int login = 2131427335;
+			
+			// aapt resource value: 0x7f0b0008
+			public const int node_list_row_item = 2131427336;
+			
+			// aapt resource value: 0x7f0b0009
+			public const int RecoWizardActivity = 2131427337;
+			
+			// aapt resource value: 0x7f0b000a
+			public const int RWApplyTemplateList = 2131427338;
+			
+			// aapt resource value: 0x7f0b000b
+			public const int RWNavItemList = 2131427339;
+			
+			// aapt resource value: 0x7f0b000c
+			public const int RWNavList = 2131427340;
+			
+			// aapt resource value: 0x7f0b000d
+			public const int RWNoteEdit = 2131427341;
+			
+			// aapt resource value: 0x7f0b000e
+			public const int RWSearchAllItemsListItem = 2131427342;
+			
+			// aapt resource value: 0x7f0b000f
+			public const int RWSpeedWrite = 2131427343;
+			
+			// aapt resource value: 0x7f0b0010
+			public const int SearchAllItems = 2131427344;
+			
+			static Layout()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Layout()
+			{
+			}
+		}
+		
+		public partial class Menu
+		{
+			
+			// aapt resource value: 0x7f0c0000
+			public const int home_menu = 2131492864;
+			
+			// aapt resource value: 0x7f0c0001
+			public const int RWBaseMenu = 2131492865;
+			
+			static Menu()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Menu()
+			{
+			}
+		}
+		
 		public class String {
 			
 			// aapt resource value: 0x7f0e00b1
@@ -124,6 +491,33 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e00d7
 			public const int abc_toolbar_collapse_description = 2131558615;
 			
+			// aapt resource value: 0x7f0e00ff
+			public const int AddNewAndGallery = 2131624191;
+
+			// aapt resource value: 0x7f0e0100
+			public const int AddNewAndGalleryPlus = 2131624192;
+
+			// aapt resource value: 0x7f0e0101
+			public const int AddNewAndNormalEdit = 2131624193;
+
+			// aapt resource value: 0x7f0e0102
+			public const int AddNewAndPhoto = 2131624194;
+
+			// aapt resource value: 0x7f0e0103
+			public const int AddNewAndPlus = 2131624195;
+
+			// aapt resource value: 0x7f0e0104
+			public const int alert_dialog_no = 2131624196;
+
+			// aapt resource value: 0x7f0e0105
+			public const int alert_dialog_ok = 2131624197;
+
+			// aapt resource value: 0x7f0e0106
+			public const int alert_dialog_yes = 2131624198;
+
+			// aapt resource value: 0x7f0e0107
+			public const int all_items_complete = 2131624199;
+
 			// aapt resource value: 0x7f0e00d8
 			public const int appbar_scrolling_view_behavior = 2131558616;
 
@@ -139,6 +533,9 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e0003
 			public const int BackToList = 2131558403;
 			
+			// aapt resource value: 0x7f0e0108
+			public const int bad_sync_alert = 2131624200;
+
 			// aapt resource value: 0x7f0e00d9
 			public const int bottom_sheet_behavior = 2131558617;
 
@@ -153,6 +550,15 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e0010
 			public const int CameraTakePicture = 2131558416;
+
+			// aapt resource value: 0x7f0e0109
+			public const int category_list_invalid_alert = 2131624201;
+
+			// aapt resource value: 0x7f0e010a
+			public const int category_list_invalid_button = 2131624202;
+
+			// aapt resource value: 0x7f0e010b
+			public const int category_list_update = 2131624203;
 
 			// aapt resource value: 0x7f0e0004
 			public const int CCInfoBillingAddressLabel = 2131558404;
@@ -190,6 +596,21 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e0011
 			public const int ChooseEmailProgIntent = 2131558417;
 
+			// aapt resource value: 0x7f0e010c
+			public const int contextmenu_addnewitemandchoosetemplateandgallery1 = 2131624204;
+
+			// aapt resource value: 0x7f0e010d
+			public const int contextmenu_addnewitemandchoosetemplateandgallery2 = 2131624205;
+
+			// aapt resource value: 0x7f0e010e
+			public const int contextmenu_addnewitemandfollowingphotos = 2131624206;
+
+			// aapt resource value: 0x7f0e010f
+			public const int contextmenu_addnewitemandselectfields = 2131624207;
+
+			// aapt resource value: 0x7f0e0110
+			public const int contextmenu_addnewitemandtakephoto = 2131624208;
+
 			// aapt resource value: 0x7f0e0012
 			public const int DefaultBlankNoteText = 2131558418;
 
@@ -205,6 +626,42 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e0016
 			public const int DiskSpaceLowMsg = 2131558422;
 
+			// aapt resource value: 0x7f0e0111
+			public const int dlg_change_user_cancel = 2131624209;
+
+			// aapt resource value: 0x7f0e0112
+			public const int dlg_change_user_message = 2131624210;
+
+			// aapt resource value: 0x7f0e0113
+			public const int dlg_change_user_yes = 2131624211;
+
+			// aapt resource value: 0x7f0e0114
+			public const int dlg_diagnostic_cancel = 2131624212;
+
+			// aapt resource value: 0x7f0e0115
+			public const int dlg_diagnostic_message = 2131624213;
+
+			// aapt resource value: 0x7f0e0116
+			public const int dlg_diagnostic_yes = 2131624214;
+
+			// aapt resource value: 0x7f0e0117
+			public const int dlg_turn_off_mobile_html_message = 2131624215;
+
+			// aapt resource value: 0x7f0e0118
+			public const int dlg_turn_off_mobile_html_no = 2131624216;
+
+			// aapt resource value: 0x7f0e0119
+			public const int dlg_turn_off_mobile_html_yes = 2131624217;
+
+			// aapt resource value: 0x7f0e011a
+			public const int dlg_turn_off_sync_message = 2131624218;
+
+			// aapt resource value: 0x7f0e011b
+			public const int dlg_turn_off_sync_no = 2131624219;
+
+			// aapt resource value: 0x7f0e011c
+			public const int dlg_turn_off_sync_yes = 2131624220;
+
 			// aapt resource value: 0x7f0e0017
 			public const int EditItemMenuBackToMainNav = 2131558423;
 
@@ -214,11 +671,17 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e0019
 			public const int EditItemMenuSearch = 2131558425;
 			
+			// aapt resource value: 0x7f0e011d
+			public const int existing_photo = 2131624221;
+
 			// aapt resource value: 0x7f0e00dc
 			public const int fab_transformation_scrim_behavior = 2131558620;
 			
 			// aapt resource value: 0x7f0e00dd
 			public const int fab_transformation_sheet_behavior = 2131558621;
+
+			// aapt resource value: 0x7f0e011e
+			public const int FilterText = 2131624222;
 
 			// aapt resource value: 0x7f0e001a
 			public const int GetTemplatesProgressDialogText = 2131558426;
@@ -232,6 +695,9 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e001c
 			public const int HomeMenuChangeUser = 2131558428;
 
+			// aapt resource value: 0x7f0e011f
+			public const int HomeMenuDataSent = 2131624223;
+
 			// aapt resource value: 0x7f0e001d
 			public const int HomeMenuRefresh = 2131558429;
 
@@ -243,6 +709,12 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e0020
 			public const int HomeMenuSync = 2131558432;
+
+			// aapt resource value: 0x7f0e0120
+			public const int InitiatingSearchText = 2131624224;
+
+			// aapt resource value: 0x7f0e0121
+			public const int inspection_list_update = 2131624225;
 
 			// aapt resource value: 0x7f0e0021
 			public const int InspectionContextMenuBackToMainNav = 2131558433;
@@ -271,6 +743,18 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e0029
 			public const int InspectionContextMenuWorkOrder = 2131558441;
 
+			// aapt resource value: 0x7f0e0122
+			public const int invoice_confirmation_message = 2131624226;
+
+			// aapt resource value: 0x7f0e0123
+			public const int invoice_paid_in_full_message = 2131624227;
+
+			// aapt resource value: 0x7f0e0124
+			public const int invoice_total_zero_message = 2131624228;
+
+			// aapt resource value: 0x7f0e0125
+			public const int invoice_unavailable_message = 2131624229;
+
 			// aapt resource value: 0x7f0e002a
 			public const int ItemClickedPopupButtonGallery = 2131558442;
 
@@ -288,6 +772,9 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e002f
 			public const int ItemHowToEditHelpToastText = 2131558447;
+
+			// aapt resource value: 0x7f0e0126
+			public const int LargeCircleSize = 2131624230;
 
 			// aapt resource value: 0x7f0e0030
 			public const int LearnerHomeListItemRowSystemDetails = 2131558448;
@@ -342,6 +829,27 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e0041
 			public const int LearnerViewingEduPhotoXofX = 2131558465;
+
+			// aapt resource value: 0x7f0e0127
+			public const int loading = 2131624231;
+
+			// aapt resource value: 0x7f0e0128
+			public const int loading_invoice = 2131624232;
+
+			// aapt resource value: 0x7f0e0129
+			public const int loading_payment_processor = 2131624233;
+
+			// aapt resource value: 0x7f0e012a
+			public const int loading_template_list = 2131624234;
+
+			// aapt resource value: 0x7f0e012b
+			public const int logging_off = 2131624235;
+
+			// aapt resource value: 0x7f0e012c
+			public const int logging_on = 2131624236;
+
+			// aapt resource value: 0x7f0e012d
+			public const int login_authenticating = 2131624237;
 
 			// aapt resource value: 0x7f0e0042
 			public const int LoginProgressDialogText = 2131558466;
@@ -481,8 +989,20 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e00f7
 			public const int mtrl_chip_close_icon_content_description = 2131558647;
 
+			// aapt resource value: 0x7f0e012e
+			public const int navigateHelpMessage = 2131624238;
+
 			// aapt resource value: 0x7f0e0057
 			public const int NavigateSystemAndClassificationHelpToastText = 2131558487;
+
+			// aapt resource value: 0x7f0e012f
+			public const int network_unavailable_message = 2131624239;
+
+			// aapt resource value: 0x7f0e0130
+			public const int new_photo = 2131624240;
+
+			// aapt resource value: 0x7f0e0131
+			public const int no_template_list_message = 2131624241;
 
 			// aapt resource value: 0x7f0e0058
 			public const int NoTemplateItemsApplied = 2131558488;
@@ -556,6 +1076,9 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e006f
 			public const int OkayButton = 2131558511;
 
+			// aapt resource value: 0x7f0e0132
+			public const int online_payment_unavailable_message = 2131624242;
+
 			// aapt resource value: 0x7f0e00f8
 			public const int password_toggle_content_description = 2131558648;
 
@@ -570,6 +1093,9 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e00fc
 			public const int path_password_strike_through = 2131558652;
+
+			// aapt resource value: 0x7f0e0133
+			public const int pay_invoice = 2131624243;
 
 			// aapt resource value: 0x7f0e0070
 			public const int PayInvoiceDialogErrorGettingInvoiceInfo = 2131558512;
@@ -610,6 +1136,12 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e007c
 			public const int PayInvoiceResultDialogTitle = 2131558524;
 
+			// aapt resource value: 0x7f0e0134
+			public const int photo_failed_to_set_as_title_page_photo = 2131624244;
+
+			// aapt resource value: 0x7f0e0135
+			public const int photo_set_as_title_page_photo = 2131624245;
+
 			// aapt resource value: 0x7f0e007d
 			public const int PhotoEditClearButton = 2131558525;
 
@@ -636,6 +1168,12 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e0085
 			public const int PhotoUploadProgressDialogText = 2131558533;
+
+			// aapt resource value: 0x7f0e0136
+			public const int recommendationDefaultNote = 2131624246;
+
+			// aapt resource value: 0x7f0e0137
+			public const int RedCircleColor = 2131624247;
 
 			// aapt resource value: 0x7f0e0086
 			public const int RWSearchItemsLoadingHintPrompt = 2131558534;
@@ -667,14 +1205,32 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e008f
 			public const int RecoWizardSaveAndCloseButton = 2131558543;
 			
+			// aapt resource value: 0x7f0e0138
+			public const int RWSpeedWrite_RemainingItemLbl = 2131624248;
+
+			// aapt resource value: 0x7f0e0139
+			public const int RWSpeedWrite_RemainingItemsLbl = 2131624249;
+
 			// aapt resource value: 0x7f0e00fd
 			public const int search_menu_title = 2131558653;
+
+			// aapt resource value: 0x7f0e013a
+			public const int SearchItemsListTitle = 2131624250;
 
 			// aapt resource value: 0x7f0e0090
 			public const int SearchTitle = 2131558544;
 
 			// aapt resource value: 0x7f0e0091
 			public const int SearchTitleMatchesFormat = 2131558545;
+
+			// aapt resource value: 0x7f0e013b
+			public const int select_take_or_pick_new_title_photo = 2131624251;
+
+			// aapt resource value: 0x7f0e013c
+			public const int SmallCircleSize = 2131624252;
+
+			// aapt resource value: 0x7f0e013d
+			public const int SpeakYourSearch = 2131624253;
 
 			// aapt resource value: 0x7f0e0092
 			public const int SpeedWriteAutoAdvanceOffButton = 2131558546;
@@ -703,6 +1259,33 @@ namespace HorizonForAndroid {
 			// aapt resource value: 0x7f0e00fe
 			public const int status_bar_notification_info_overflow = 2131558654;
 
+			// aapt resource value: 0x7f0e013e
+			public const int sync_error_message = 2131624254;
+
+			// aapt resource value: 0x7f0e013f
+			public const int sync_error_title = 2131624255;
+
+			// aapt resource value: 0x7f0e0140
+			public const int sync_fail_message = 2131624256;
+
+			// aapt resource value: 0x7f0e0141
+			public const int sync_failed_message = 2131624257;
+
+			// aapt resource value: 0x7f0e0142
+			public const int sync_failed_text = 2131624258;
+
+			// aapt resource value: 0x7f0e0143
+			public const int sync_failed_title = 2131624259;
+
+			// aapt resource value: 0x7f0e0144
+			public const int sync_off = 2131624260;
+
+			// aapt resource value: 0x7f0e0145
+			public const int sync_on = 2131624261;
+
+			// aapt resource value: 0x7f0e0146
+			public const int sync_started = 2131624262;
+
 			// aapt resource value: 0x7f0e009a
 			public const int TakePicture = 2131558554;
 
@@ -729,6 +1312,9 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e00a2
 			public const int TitlePageSelectSourceDialogTitle = 2131558562;
+
+			// aapt resource value: 0x7f0e0147
+			public const int toast_itemClickHelp = 2131624263;
 
 			// aapt resource value: 0x7f0e00a3
 			public const int ToastFailedSyncErrorMsg = 2131558563;
@@ -771,6 +1357,9 @@ namespace HorizonForAndroid {
 
 			// aapt resource value: 0x7f0e00b0
 			public const int UseMobileLoggingOn = 2131558576;
+
+			// aapt resource value: 0x7f0e0148
+			public const int WhiteCircleColor = 2131624264;
             static String()
             {
                 Android.Runtime.ResourceIdManager.UpdateIdValues();

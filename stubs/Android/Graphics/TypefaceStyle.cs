@@ -1,0 +1,9 @@
+// Stands for the Android.Graphics.TypefaceStyle enum of Mono.Android (text spans name it; nothing is drawn).
+namespace Android.Graphics
+{
+    public enum TypefaceStyle
+    {
+        Normal = 0,
+        Bold = 1
+    }
+}
