@@ -238,6 +238,7 @@ namespace HorizonForAndroid
             Task.Delay(100);
             try
             {
+                this.SupportFragmentManager.ExecutePendingTransactions();
                 _progressDialogFragment = (ProgressDialogFragment)this.SupportFragmentManager.FindFragmentByTag("progressfragment");
                 if (_progressDialogFragment != null)
                 {

@@ -29,8 +29,9 @@ namespace ModelsMobileCore
                 DateCreated = System.DateTime.Now
             });
 
-            // Writes through the public file method, while WriteToDisk uses WriteTextFile;
-            // GetFromDisk reads with ReadTextFile.
+            // Kept in the app's files, where GetFromDisk reads it, and copied to a public file
+            // that other apps (the e-mail app) can read.
+            WriteToDisk(log);
             _fileWriter.WritePublicTextFile(ERRORLOGFILENAME, _serializer.Serialize(log));
         }
 
