@@ -546,8 +546,9 @@ namespace HorizonForAndroid
         public async Task CCInfoCollectedComplete(string cardNumber, string expiryMonthYear, string name, string zip, string cvv)
         {
             // Unlike the menu handlers, this one shows its own progress dialog, because it is
-            // reached from OnActivityResult rather than from the menu.
-            ShowProgressNew(this.GetString(Resource.String.loading_payment_processor));
+            // reached from OnActivityResult rather than from the menu. As there, it is shown through
+            // Task.Run, so the dialog is in place before the offline branch hides it.
+            await Task.Run(() => ShowProgressNew(this.GetString(Resource.String.loading_payment_processor)));
 
             var hasNetwork = await RequiredInternetConnectionExists();
 
@@ -735,6 +736,7 @@ namespace HorizonForAndroid
         {
             HideProgressNew();
             _syncReturnToken.Dispose();
+            _syncFailedToken.Dispose();
             // Any successful upload resets the auto-sync skip counter, including a manual one.
             _skippedAutoSyncs = 0;
 
@@ -864,6 +866,7 @@ namespace HorizonForAndroid
             {
                 // Only the first fragment with this tag is found, so each call removes one dialog.
                 // Any exception while dismissing is caught here.
+                this.SupportFragmentManager.ExecutePendingTransactions();
                 _progressDialogFragment = (ProgressDialogFragment)this.SupportFragmentManager.FindFragmentByTag("progressfragment");
                 if (_progressDialogFragment != null)
                 {
@@ -885,8 +888,6 @@ namespace HorizonForAndroid
             // touching views or starting activities.
             _templateListReturnToken = _app.MessageHub.Subscribe<JSONTemplateListMessage>(m =>
                         RunOnUiThread(() => TemplateListReturned(m.Content)));
-
-            ShowProgressNew(GetString(Resource.String.loading_template_list));
 
             var templateLogic = new TemplateLogic(_app.MessageHub, _app.ConstructHttpUtil(), _app.ConstructSerializer(), _app.ConstructRESTUrls());
 

@@ -151,8 +151,8 @@ namespace HorizonForAndroid
                 adapter.Items = _items;                
                 listView.Adapter = adapter;
 
-                listView.ItemClick -=  async (sender, e) => { await listView_ItemClick(sender, e); };
-                listView.ItemClick +=  async (sender, e) => { await listView_ItemClick(sender, e); };
+                listView.ItemClick -= listView_ItemClick;
+                listView.ItemClick += listView_ItemClick;
                     
                 
             } catch (System.Exception ex) {
@@ -350,7 +350,7 @@ namespace HorizonForAndroid
                 itemAdapter.NotifyDataSetChanged();
             } catch {}
         }
-        private async Task listView_ItemClick (object sender, AdapterView.ItemClickEventArgs e)
+        private async void listView_ItemClick (object sender, AdapterView.ItemClickEventArgs e)
         {
             if (_isBeingDestroyed)
                 return;

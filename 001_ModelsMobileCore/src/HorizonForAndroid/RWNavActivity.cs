@@ -65,6 +65,7 @@ namespace HorizonForAndroid
             }
             SetTitlebar();
             SetupClassificationButtons();
+            SetClassificationButtonColor();
         }
 
         protected void MakeInspectionContextCategoriesHideFirst9TabsAware()
@@ -205,6 +206,7 @@ namespace HorizonForAndroid
             // The adapter's item ID is taken as the category PK.
             this._app.RWContext.CategoryID = (int)e.Id;
             SetTitlebar();
+            SetClassificationButtonColor();
             // The hint appears only on the first category pick in this activity instance; the flag
             // is not saved, so a new instance shows it again.
             if (this._showedNavigateHelpMessageOnce == false)

@@ -234,6 +234,8 @@ namespace HorizonForAndroid
                 existingItem.IsInBottomLine = s2.Checked;
             }
 
+            existingItem.IsSynced = false;
+
             // The whole inspection cache is written to disk on every save, so each button press
             // persists the current spinner and checkbox state offline.
             _app.WriteDataCacheToDisk();
@@ -271,7 +273,6 @@ namespace HorizonForAndroid
                 existingItem.IsInBottomLine = s2.Checked;
             }
 
-            // Only node records are flagged unsynced here; the custom note save sets no such flag.
             existingItem.IsSynced = false;
 
             _app.WriteDataCacheToDisk();
