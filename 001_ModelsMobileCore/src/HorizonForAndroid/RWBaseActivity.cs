@@ -546,9 +546,8 @@ namespace HorizonForAndroid
         public async Task CCInfoCollectedComplete(string cardNumber, string expiryMonthYear, string name, string zip, string cvv)
         {
             // Unlike the menu handlers, this one shows its own progress dialog, because it is
-            // reached from OnActivityResult rather than from the menu. As there, it is shown through
-            // Task.Run, so the dialog is in place before the offline branch hides it.
-            await Task.Run(() => ShowProgressNew(this.GetString(Resource.String.loading_payment_processor)));
+            // reached from OnActivityResult rather than from the menu.
+            ShowProgressNew(this.GetString(Resource.String.loading_payment_processor));
 
             var hasNetwork = await RequiredInternetConnectionExists();
 
