@@ -18,7 +18,6 @@ namespace Android.App
     public enum Result
     {
         Canceled = 0,
-        FirstUser = 1,
         Ok = -1
     }
 
@@ -39,14 +38,9 @@ namespace Android.App
         public string Label { get; set; }
         public bool MainLauncher { get; set; }
         public string Theme { get; set; }
-        public string Icon { get; set; }
-        public string Name { get; set; }
         public bool NoHistory { get; set; }
-        public bool Exported { get; set; }
-        public ScreenOrientation ScreenOrientation { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public LaunchMode LaunchMode { get; set; }
-        public SoftInput WindowSoftInputMode { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
@@ -55,28 +49,6 @@ namespace Android.App
         public string Name { get; set; }
         public bool Enabled { get; set; }
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
-        public bool AllowBackup { get; set; }
-        public bool Debuggable { get; set; }
-        public bool LargeHeap { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
-    public sealed class IntentFilterAttribute : Attribute
-    {
-        public IntentFilterAttribute(string[] actions)
-        {
-            Actions = actions;
-        }
-
-        public string[] Actions { get; private set; }
-        public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
-        public string DataHost { get; set; }
-        public string DataMimeType { get; set; }
-        public string Label { get; set; }
-        public int Priority { get; set; }
     }
 
     public class Application : ContextWrapper
@@ -111,10 +83,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnLowMemory()
-        {
-        }
-
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback)
         {
             lock (_callbacks)
@@ -142,7 +110,6 @@ namespace Android.App
             void OnActivityDestroyed(Activity activity);
             void OnActivityPaused(Activity activity);
             void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
             void OnActivityStarted(Activity activity);
             void OnActivityStopped(Activity activity);
         }
@@ -178,11 +145,6 @@ namespace Android.App
         {
         }
 
-        protected Activity(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         internal void AttachActivity(Application application, Intent intent, Activity resultTo, int requestCode)
         {
             _device = Device.Require();
@@ -208,22 +170,9 @@ namespace Android.App
 
         public Intent Intent { get; set; }
 
-        public Application Application { get { return _application; } }
-
         public override Context ApplicationContext { get { return _application; } }
 
         public string Title { get; set; }
-
-        public Java.Lang.ICharSequence TitleFormatted
-        {
-            get { return Title == null ? null : new Java.Lang.String(Title); }
-            set { Title = value == null ? null : value.ToString(); }
-        }
-
-        public void SetTitle(int titleId)
-        {
-            Title = GetString(titleId);
-        }
 
         public bool IsFinishing { get { return _finishing; } }
 
@@ -239,8 +188,6 @@ namespace Android.App
                 return name.StartsWith(pkg) ? name.Substring(pkg.Length) : name;
             }
         }
-
-        public ComponentName ComponentName { get { return new ComponentName(PackageName, GetType()); } }
 
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
 
@@ -262,12 +209,6 @@ namespace Android.App
             LayoutInflater.Inflate(layoutResID, _content, true);
         }
 
-        public virtual void SetContentView(View view)
-        {
-            _content.RemoveAllViews();
-            _content.AddView(view);
-        }
-
         public View FindViewById(int id)
         {
             return _content == null ? null : _content.FindViewById(id);
@@ -284,11 +225,6 @@ namespace Android.App
                 action();
             else
                 Device.Post(action);
-        }
-
-        public void RunOnUiThread(Java.Lang.IRunnable action)
-        {
-            RunOnUiThread(action.Run);
         }
 
         // ---- navigation ----
@@ -317,11 +253,6 @@ namespace Android.App
             Device.StartFrom(this, intent, requestCode);
         }
 
-        public void StartActivityForResult(Type activityType, int requestCode)
-        {
-            StartActivityForResult(new Intent(this, activityType), requestCode);
-        }
-
         public void SetResult(Result resultCode)
         {
             ResultCode = resultCode;
@@ -341,27 +272,8 @@ namespace Android.App
             ContextMenuViews.Add(view);
         }
 
-        public void UnregisterForContextMenu(View view)
-        {
-            ContextMenuViews.Remove(view);
-        }
-
-        public void OpenContextMenu(View view)
-        {
-            view.ShowContextMenu();
-        }
-
         public void CloseOptionsMenu()
         {
-        }
-
-        public void OpenOptionsMenu()
-        {
-        }
-
-        public virtual void InvalidateOptionsMenu()
-        {
-            Device.InvalidateOptionsMenu(this);
         }
 
         internal void CreateOptionsMenu()
@@ -410,11 +322,6 @@ namespace Android.App
             var d = Device;
             var results = permissions.Select(p => d.GrantedPermissions.Contains(p) ? Permission.Granted : Permission.Denied).ToArray();
             d.Post(() => OnRequestPermissionsResult(requestCode, permissions, results));
-        }
-
-        public bool ShouldShowRequestPermissionRationale(string permission)
-        {
-            return false;
         }
 
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
@@ -549,26 +456,15 @@ namespace Android.App
             OwnerActivity = context as Activity;
         }
 
-        public Dialog(Context context, int themeResId)
-            : this(context)
-        {
-        }
-
         public Context Context { get; private set; }
         public Activity OwnerActivity { get; set; }
         public bool IsShowing { get; private set; }
         internal bool IsCancelable { get { return _cancelable; } }
         internal string TitleText { get; set; }
-        internal View ContentView { get { return _content; } }
 
         public event EventHandler ShowEvent;
         public event EventHandler DismissEvent;
         public event EventHandler CancelEvent;
-
-        public void SetTitle(int titleId)
-        {
-            TitleText = Context.GetString(titleId);
-        }
 
         public void SetTitle(string title)
         {
@@ -580,28 +476,14 @@ namespace Android.App
             _content = view;
         }
 
-        public void SetContentView(int layoutResID)
-        {
-            _content = LayoutInflater.From(Context).Inflate(layoutResID, null, false);
-        }
-
         public View FindViewById(int id)
         {
             return _content == null ? null : _content.FindViewById(id);
         }
 
-        public T FindViewById<T>(int id) where T : View
-        {
-            return View.Cast<T>(FindViewById(id));
-        }
-
         public void SetCancelable(bool flag)
         {
             _cancelable = flag;
-        }
-
-        public void SetCanceledOnTouchOutside(bool cancel)
-        {
         }
 
         public virtual void Show()
@@ -626,11 +508,6 @@ namespace Android.App
             var h = DismissEvent;
             if (h != null)
                 h(this, EventArgs.Empty);
-        }
-
-        public void Hide()
-        {
-            Dismiss();
         }
 
         public void Cancel()
@@ -674,18 +551,6 @@ namespace Android.App
             _buttons[whichButton] = new ButtonSpec { Text = text, Handler = handler };
         }
 
-        /// <summary>The dialog's button (-1 positive, -2 negative, -3 neutral), or null when it has none.</summary>
-        public Button GetButton(int whichButton)
-        {
-            ButtonSpec spec;
-            if (!_buttons.TryGetValue(whichButton, out spec))
-                return null;
-            var b = new Button(Context);
-            b.Text = spec.Text;
-            b.Click += (s, e) => Press(whichButton);
-            return b;
-        }
-
         internal string[] ButtonTexts()
         {
             return new[] { -1, -2, -3 }.Where(_buttons.ContainsKey).Select(w => _buttons[w].Text).ToArray();
@@ -723,7 +588,6 @@ namespace Android.App
             string _title;
             string _message;
             bool _cancelable = true;
-            View _view;
             readonly Dictionary<int, Tuple<string, EventHandler<DialogClickEventArgs>>> _buttons = new Dictionary<int, Tuple<string, EventHandler<DialogClickEventArgs>>>();
 
             public Builder(Context context)
@@ -731,21 +595,10 @@ namespace Android.App
                 _context = context;
             }
 
-            public Builder(Context context, int themeResId)
-                : this(context)
-            {
-            }
-
-            public Context Context { get { return _context; } }
-
-            public Builder SetTitle(int titleId) { _title = _context.GetString(titleId); return this; }
             public Builder SetTitle(string title) { _title = title; return this; }
             public Builder SetMessage(int messageId) { _message = _context.GetString(messageId); return this; }
             public Builder SetMessage(string message) { _message = message; return this; }
-            public Builder SetIcon(int iconId) { return this; }
             public Builder SetCancelable(bool cancelable) { _cancelable = cancelable; return this; }
-            public Builder SetView(View view) { _view = view; return this; }
-            public Builder SetView(int layoutResId) { _view = LayoutInflater.From(_context).Inflate(layoutResId, null, false); return this; }
 
             Builder Button(int which, string text, EventHandler<DialogClickEventArgs> handler)
             {
@@ -757,8 +610,6 @@ namespace Android.App
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(-1, text, handler); }
             public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) { return Button(-2, _context.GetString(textId), handler); }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(-2, text, handler); }
-            public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) { return Button(-3, _context.GetString(textId), handler); }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(-3, text, handler); }
 
             public AlertDialog Create()
             {
@@ -766,8 +617,6 @@ namespace Android.App
                 d.SetTitle(_title);
                 d.SetMessage(_message);
                 d.SetCancelable(_cancelable);
-                if (_view != null)
-                    d.SetContentView(_view);
                 foreach (var b in _buttons)
                     d.SetButton(b.Key, b.Value.Item1, b.Value.Item2);
                 return d;
@@ -785,11 +634,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        Immutable = 0x04000000,
-        UpdateCurrent = 0x08000000,
-        CancelCurrent = 0x10000000,
-        NoCreate = 0x20000000,
-        OneShot = 0x40000000
+        UpdateCurrent = 0x08000000
     }
 
     public sealed class PendingIntent : Java.Lang.Object
@@ -807,35 +652,9 @@ namespace Android.App
         }
     }
 
-    public enum NotificationImportance
-    {
-        None = 0,
-        Min = 1,
-        Low = 2,
-        Default = 3,
-        High = 4,
-        Max = 5
-    }
-
-    public sealed class NotificationChannel : Java.Lang.Object
-    {
-        public NotificationChannel(string id, string name, NotificationImportance importance)
-        {
-            Id = id;
-            Name = name;
-            Importance = importance;
-        }
-
-        public string Id { get; private set; }
-        public string Name { get; private set; }
-        public NotificationImportance Importance { get; private set; }
-        public string Description { get; set; }
-    }
-
     [Flags]
     public enum NotificationFlags
     {
-        OngoingEvent = 0x0002,
         AutoCancel = 0x0010
     }
 
@@ -850,7 +669,6 @@ namespace Android.App
         public PendingIntent ContentIntent { get; set; }
         internal string ContentTitle { get; set; }
         internal string ContentText { get; set; }
-        internal string ChannelId { get; set; }
 
         public class Builder : Java.Lang.Object
         {
@@ -860,18 +678,11 @@ namespace Android.App
             {
             }
 
-            public Builder(Context context, string channelId)
-            {
-                _n.ChannelId = channelId;
-            }
-
             public Builder SetSmallIcon(int icon) { _n.Icon = icon; return this; }
             public Builder SetContentTitle(string title) { _n.ContentTitle = title; return this; }
             public Builder SetContentText(string text) { _n.ContentText = text; return this; }
             public Builder SetContentIntent(PendingIntent intent) { _n.ContentIntent = intent; return this; }
             public Builder SetAutoCancel(bool autoCancel) { SetFlag(NotificationFlags.AutoCancel, autoCancel); return this; }
-            public Builder SetOngoing(bool ongoing) { SetFlag(NotificationFlags.OngoingEvent, ongoing); return this; }
-            public Builder SetChannelId(string channelId) { _n.ChannelId = channelId; return this; }
 
             void SetFlag(NotificationFlags flag, bool on)
             {
@@ -880,7 +691,7 @@ namespace Android.App
 
             public Notification Build()
             {
-                return new Notification { Icon = _n.Icon, Flags = _n.Flags, ContentIntent = _n.ContentIntent, ContentTitle = _n.ContentTitle, ContentText = _n.ContentText, ChannelId = _n.ChannelId };
+                return new Notification { Icon = _n.Icon, Flags = _n.Flags, ContentIntent = _n.ContentIntent, ContentTitle = _n.ContentTitle, ContentText = _n.ContentText };
             }
         }
     }
@@ -910,15 +721,6 @@ namespace Android.App
         public void Cancel(string tag, int id)
         {
             Device.Require().CancelNotification(tag, id);
-        }
-
-        public void CancelAll()
-        {
-            Device.Require().CancelAllNotifications();
-        }
-
-        public void CreateNotificationChannel(NotificationChannel channel)
-        {
         }
     }
 }

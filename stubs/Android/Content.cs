@@ -18,12 +18,10 @@ namespace Android.Content
 {
     public abstract class Context : Java.Lang.Object
     {
-        public const string ActivityService = "activity";
         public const string ConnectivityService = "connectivity";
         public const string InputMethodService = "input_method";
         public const string LayoutInflaterService = "layout_inflater";
         public const string NotificationService = "notification";
-        public const string VibratorService = "vibrator";
         public const string WindowService = "window";
 
         protected Context()
@@ -50,11 +48,6 @@ namespace Android.Content
             return Resources.GetString(resId);
         }
 
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs)
-        {
-            return Resources.GetString(resId, formatArgs);
-        }
-
         public Java.Lang.Object GetSystemService(string name)
         {
             return Device.Require().SystemService(name);
@@ -67,8 +60,6 @@ namespace Android.Content
 
         /// <summary>data/&lt;package&gt;/files under the device's data folder.</summary>
         public Java.IO.File FilesDir { get { return Dir("files"); } }
-
-        public Java.IO.File CacheDir { get { return Dir("cache"); } }
 
         static Java.IO.File Dir(string name)
         {
@@ -135,9 +126,6 @@ namespace Android.Content
     public enum ActivityFlags
     {
         None = 0,
-        GrantReadUriPermission = 0x00000001,
-        ClearTask = 0x00008000,
-        ReorderToFront = 0x00020000,
         ClearTop = 0x04000000,
         NewTask = 0x10000000,
         SingleTop = 0x20000000,
@@ -146,25 +134,7 @@ namespace Android.Content
 
     public enum FileCreationMode
     {
-        Private = 0,
-        WorldReadable = 1,
-        WorldWriteable = 2,
-        MultiProcess = 4,
-        Append = 0x8000
-    }
-
-    public sealed class ComponentName : Java.Lang.Object
-    {
-        internal ComponentName(string packageName, Type type)
-        {
-            PackageName = packageName;
-            Type = type;
-        }
-
-        internal Type Type { get; private set; }
-        public string PackageName { get; private set; }
-        public string ClassName { get { return Java.Lang.Class.JavaName(Type); } }
-        public string ShortClassName { get { return Type.Name; } }
+        Private = 0
     }
 
     public class Intent : Java.Lang.Object, IParcelable
@@ -172,14 +142,9 @@ namespace Android.Content
         public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionView = "android.intent.action.VIEW";
         public const string ActionSend = "android.intent.action.SEND";
-        public const string ActionSendto = "android.intent.action.SENDTO";
-        public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-        public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
-        public const string ExtraCc = "android.intent.extra.CC";
-        public const string ExtraBcc = "android.intent.extra.BCC";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraStream = "android.intent.extra.STREAM";
@@ -212,18 +177,6 @@ namespace Android.Content
         public Intent(Context packageContext, Java.Lang.Class cls)
         {
             SetComponentType(cls.Type);
-        }
-
-        public Intent(Intent o)
-        {
-            Action = o.Action;
-            Data = o.Data;
-            Type = o.Type;
-            Flags = o.Flags;
-            _componentType = o._componentType;
-            _className = o._className;
-            _categories.AddRange(o._categories);
-            _extras.PutAll(o._extras);
         }
 
         string _className;
@@ -266,53 +219,28 @@ namespace Android.Content
         public Android.Net.Uri Data { get; set; }
         public string Type { get; private set; }
         public ActivityFlags Flags { get; set; }
-        public ICollection<string> Categories { get { return _categories.Count == 0 ? null : _categories.ToList(); } }
-        public Bundle Extras { get { return _extras.IsEmpty ? null : new Bundle(_extras); } }
 
-        public ComponentName Component
-        {
-            get { return ComponentType == null ? null : new ComponentName(Device.Current == null ? null : Device.Current.PackageName, ComponentType); }
-        }
-
-        public Intent SetAction(string action) { Action = action; return this; }
-        public Intent SetData(Android.Net.Uri data) { Data = data; Type = null; return this; }
         public Intent SetType(string type) { Type = type; Data = null; return this; }
-        public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent AddCategory(string category) { _categories.Add(category); return this; }
-        public Intent SetClass(Context packageContext, Java.Lang.Class cls) { SetComponentType(cls.Type); return this; }
-        public Intent SetClass(Context packageContext, Type type) { SetComponentType(type); return this; }
         public Intent SetClassName(Context packageContext, string className) { _componentType = null; _className = className; return this; }
 
         public Intent PutExtra(string name, string value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, int value) { _extras.Put(name, value); return this; }
-        public Intent PutExtra(string name, long value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, bool value) { _extras.Put(name, value); return this; }
-        public Intent PutExtra(string name, double value) { _extras.Put(name, value); return this; }
-        public Intent PutExtra(string name, float value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, byte[] value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, string[] value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, IParcelable value) { _extras.Put(name, value); return this; }
         public Intent PutExtra(string name, Java.IO.ISerializable value) { _extras.Put(name, value); return this; }
-        public Intent PutExtra(string name, Bundle value) { _extras.Put(name, value); return this; }
-        public Intent PutExtras(Bundle extras) { _extras.PutAll(extras); return this; }
         public Intent PutStringArrayListExtra(string name, IList<string> value) { _extras.PutStringArrayList(name, value); return this; }
-        public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value) { _extras.Put(name, value == null ? null : value.ToList()); return this; }
-        public void RemoveExtra(string name) { _extras.Remove(name); }
-        public bool HasExtra(string name) { return _extras.ContainsKey(name); }
 
         public string GetStringExtra(string name) { return _extras.GetString(name); }
         public int GetIntExtra(string name, int defaultValue) { return _extras.GetInt(name, defaultValue); }
-        public long GetLongExtra(string name, long defaultValue) { return _extras.GetLong(name, defaultValue); }
         public bool GetBooleanExtra(string name, bool defaultValue) { return _extras.GetBoolean(name, defaultValue); }
-        public double GetDoubleExtra(string name, double defaultValue) { var v = _extras.Get(name); return v is double ? (double)v : defaultValue; }
         public byte[] GetByteArrayExtra(string name) { return _extras.GetByteArray(name); }
-        public string[] GetStringArrayExtra(string name) { return _extras.GetStringArray(name); }
         public IList<string> GetStringArrayListExtra(string name) { return _extras.GetStringArrayList(name); }
         public Java.Lang.Object GetParcelableExtra(string name) { return _extras.Get(name) as Java.Lang.Object; }
-        public Java.IO.ISerializable GetSerializableExtra(string name) { return _extras.GetSerializable(name); }
-        public Bundle GetBundleExtra(string name) { return _extras.GetBundle(name); }
 
         public static Intent CreateChooser(Intent target, string title)
         {
@@ -345,15 +273,11 @@ namespace Android.Content
 
     public interface IDialogInterface : IJavaObject
     {
-        void Cancel();
-        void Dismiss();
     }
 
     public enum DialogButtonType
     {
-        Positive = -1,
-        Negative = -2,
-        Neutral = -3
+        Positive = -1
     }
 
     public class DialogClickEventArgs : EventArgs
@@ -369,28 +293,13 @@ namespace Android.Content
     public interface ISharedPreferencesEditor : IJavaObject
     {
         ISharedPreferencesEditor PutString(string key, string value);
-        ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
-        ISharedPreferencesEditor PutFloat(string key, float value);
-        ISharedPreferencesEditor PutBoolean(string key, bool value);
-        ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values);
-        ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
         bool Commit();
-        void Apply();
     }
 
     public interface ISharedPreferences : IJavaObject
     {
-        IDictionary<string, object> All { get; }
-        bool Contains(string key);
         ISharedPreferencesEditor Edit();
         string GetString(string key, string defValue);
-        int GetInt(string key, int defValue);
-        long GetLong(string key, long defValue);
-        float GetFloat(string key, float defValue);
-        bool GetBoolean(string key, bool defValue);
-        ICollection<string> GetStringSet(string key, ICollection<string> defValues);
     }
 
     /// <summary>A preferences file: data/&lt;package&gt;/shared_prefs/&lt;name&gt;.xml, in Android's format.</summary>
@@ -473,14 +382,7 @@ namespace Android.Content
             }
         }
 
-        public IDictionary<string, object> All { get { lock (_values) return new Dictionary<string, object>(_values); } }
-        public bool Contains(string key) { lock (_values) return _values.ContainsKey(key); }
         public string GetString(string key, string defValue) { return Get(key, defValue); }
-        public int GetInt(string key, int defValue) { return Get(key, defValue); }
-        public long GetLong(string key, long defValue) { return Get(key, defValue); }
-        public float GetFloat(string key, float defValue) { return Get(key, defValue); }
-        public bool GetBoolean(string key, bool defValue) { return Get(key, defValue); }
-        public ICollection<string> GetStringSet(string key, ICollection<string> defValues) { var s = Get<ICollection<string>>(key, null); return s == null ? defValues : new HashSet<string>(s); }
 
         public ISharedPreferencesEditor Edit()
         {
@@ -501,13 +403,6 @@ namespace Android.Content
 
             ISharedPreferencesEditor Put(string key, object value) { lock (_changes) _changes[key] = value ?? _removed; return this; }
             public ISharedPreferencesEditor PutString(string key, string value) { return Put(key, value); }
-            public ISharedPreferencesEditor PutInt(string key, int value) { return Put(key, value); }
-            public ISharedPreferencesEditor PutLong(string key, long value) { return Put(key, value); }
-            public ISharedPreferencesEditor PutFloat(string key, float value) { return Put(key, value); }
-            public ISharedPreferencesEditor PutBoolean(string key, bool value) { return Put(key, value); }
-            public ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values) { return Put(key, values == null ? null : new HashSet<string>(values)); }
-            public ISharedPreferencesEditor Remove(string key) { return Put(key, null); }
-            public ISharedPreferencesEditor Clear() { _clear = true; return this; }
 
             public bool Commit()
             {
@@ -529,11 +424,6 @@ namespace Android.Content
                 }
                 return true;
             }
-
-            public void Apply()
-            {
-                Commit();
-            }
         }
     }
 }
@@ -543,48 +433,23 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges
     {
-        Mcc = 0x0001,
-        Mnc = 0x0002,
-        Locale = 0x0004,
-        Touchscreen = 0x0008,
         Keyboard = 0x0010,
         KeyboardHidden = 0x0020,
         Navigation = 0x0040,
         Orientation = 0x0080,
-        ScreenLayout = 0x0100,
-        UiMode = 0x0200,
-        ScreenSize = 0x0400,
-        SmallestScreenSize = 0x0800,
-        LayoutDirection = 0x2000,
-        FontScale = 0x40000000
+        ScreenSize = 0x0400
     }
 
     public enum ScreenOrientation
     {
         Unspecified = -1,
         Landscape = 0,
-        Portrait = 1,
-        User = 2,
-        Behind = 3,
-        Sensor = 4,
-        Nosensor = 5,
-        SensorLandscape = 6,
-        SensorPortrait = 7,
-        ReverseLandscape = 8,
-        ReversePortrait = 9,
-        FullSensor = 10,
-        UserLandscape = 11,
-        UserPortrait = 12,
-        FullUser = 13,
-        Locked = 14
+        Portrait = 1
     }
 
     public enum LaunchMode
     {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3
+        SingleTop = 1
     }
 
     public enum Permission
@@ -596,9 +461,6 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 0x0001,
-        MetaData = 0x0080,
-        Permissions = 0x1000
     }
 
     public class PackageInfo : Java.Lang.Object
@@ -606,7 +468,6 @@ namespace Android.Content.PM
         public string PackageName { get; internal set; }
         public string VersionName { get; internal set; }
         public int VersionCode { get; internal set; }
-        public long LongVersionCode { get { return VersionCode; } }
     }
 
     public class ApplicationInfo : Java.Lang.Object
@@ -614,11 +475,9 @@ namespace Android.Content.PM
         internal ApplicationInfo(Device device)
         {
             PackageName = device.PackageName;
-            DataDir = device.AppDataPath;
         }
 
         public string PackageName { get; private set; }
-        public string DataDir { get; private set; }
     }
 
     /// <summary>Knows the one installed package: the app, from its Properties/AndroidManifest.xml.</summary>
@@ -650,7 +509,6 @@ namespace Android.Content.Res
 {
     public enum Orientation
     {
-        Undefined = 0,
         Portrait = 1,
         Landscape = 2
     }
@@ -658,9 +516,6 @@ namespace Android.Content.Res
     public class Configuration : Java.Lang.Object
     {
         public Orientation Orientation { get; set; } = Orientation.Portrait;
-        public int ScreenWidthDp { get; set; } = 360;
-        public int ScreenHeightDp { get; set; } = 640;
-        public Java.Util.Locale Locale { get { return Java.Util.Locale.Default; } }
     }
 
     public class ColorStateList : Java.Lang.Object
@@ -684,8 +539,6 @@ namespace Android.Content.Res
 
         public Configuration Configuration { get; } = new Configuration();
 
-        public Android.Util.DisplayMetrics DisplayMetrics { get { return new Android.Util.DisplayMetrics(); } }
-
         public string GetString(int id)
         {
             return _device.Res.GetString(id);
@@ -702,20 +555,8 @@ namespace Android.Content.Res
             });
         }
 
-        public string GetResourceEntryName(int resid)
-        {
-            var name = _device.Res.NameOf(resid);
-            if (name == null)
-                throw new NotFoundException("Unable to find resource ID #0x" + resid.ToString("x"));
-            return name;
-        }
-
         public class NotFoundException : Java.Lang.RuntimeException
         {
-            public NotFoundException()
-            {
-            }
-
             public NotFoundException(string name)
                 : base(name)
             {

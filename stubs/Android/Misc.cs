@@ -7,10 +7,6 @@ namespace Android.Database
         public virtual void OnChanged()
         {
         }
-
-        public virtual void OnInvalidated()
-        {
-        }
     }
 }
 
@@ -27,6 +23,5 @@ namespace Android.Provider
     // Named in the app's using lines only.
     public sealed class MediaStore : Java.Lang.Object
     {
-        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
     }
 }

@@ -41,12 +41,6 @@ namespace Android.Net
         }
     }
 
-    public enum ConnectivityType
-    {
-        Mobile = 0,
-        Wifi = 1
-    }
-
     public class NetworkInfo : Java.Lang.Object
     {
         internal NetworkInfo()
@@ -54,10 +48,6 @@ namespace Android.Net
         }
 
         public bool IsConnected { get { return true; } }
-        public bool IsConnectedOrConnecting { get { return true; } }
-        public bool IsAvailable { get { return true; } }
-        public ConnectivityType Type { get { return ConnectivityType.Wifi; } }
-        public string TypeName { get { return "WIFI"; } }
     }
 
     public class ConnectivityManager : Java.Lang.Object

@@ -7,7 +7,6 @@ namespace Android
         public sealed class Id
         {
             public const int Text1 = 0x01000101;
-            public const int Message = 0x01000102;
         }
 
         public sealed class Layout

@@ -1,14 +1,12 @@
 // Part of the plain Android stand-in (Mono.Android): the Android support libraries the app calls --
-// Android.Support.V4.App (fragments and dialog fragments run by the activity's FragmentManager on the main looper,
-// NotificationCompat, ActivityCompat), Android.Support.V4.Content (ContextCompat), Android.Support.V7.App
-// (AppCompatActivity, ActionBar); V4.View and V4.Widget are named in the app's using lines only.
+// Android.Support.V4.App (fragments and dialog fragments run by the activity's FragmentManager on the main looper),
+// Android.Support.V7.App (AppCompatActivity, ActionBar); V4.Content, V4.View and V4.Widget are named in the app's
+// using lines only.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
-using Android.Content.Res;
 using Android.Graphics.Drawables;
 using Android.Host;
 using Android.OS;
@@ -31,26 +29,10 @@ namespace Android.Support.V4.App
         }
 
         public FragmentActivity Activity { get; internal set; }
-        public Context Context { get { return Activity; } }
         public string Tag { get; internal set; }
-        public int Id { get; internal set; }
         public View View { get; internal set; }
         public bool IsAdded { get; internal set; }
-        public bool IsVisible { get { return IsAdded && View != null && View.IsShown; } }
-        public Bundle Arguments { get; set; }
-        public bool RetainInstance { get; set; }
         public FragmentManager FragmentManager { get { return Activity == null ? null : Activity.SupportFragmentManager; } }
-        public Resources Resources { get { return Activity.Resources; } }
-
-        public string GetString(int resId)
-        {
-            return Activity.GetString(resId);
-        }
-
-        public void StartActivity(Intent intent)
-        {
-            Activity.StartActivity(intent);
-        }
 
         public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
@@ -65,17 +47,13 @@ namespace Android.Support.V4.App
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
 
-        /// <summary>Creates the fragment's view (in its container, or for a dialog fragment in its dialog).</summary>
-        internal virtual void CreateView(ViewGroup container)
+        /// <summary>Creates the fragment's view (for a dialog fragment, in its dialog).</summary>
+        internal virtual void CreateView()
         {
-            var view = OnCreateView(Activity.LayoutInflater, container, null);
+            var view = OnCreateView(Activity.LayoutInflater, null, null);
             View = view;
             if (view != null)
-            {
-                if (container != null)
-                    container.AddView(view);
                 OnViewCreated(view, null);
-            }
         }
 
         internal virtual void DestroyView()
@@ -119,17 +97,6 @@ namespace Android.Support.V4.App
             return new Dialog(Activity);
         }
 
-        public virtual void Show(FragmentManager manager, string tag)
-        {
-            manager.BeginTransaction().Add(this, tag).Commit();
-        }
-
-        public virtual int Show(FragmentTransaction transaction, string tag)
-        {
-            transaction.Add(this, tag);
-            return transaction.Commit();
-        }
-
         /// <summary>Dismisses the dialog and removes the fragment from its manager.</summary>
         public virtual void Dismiss()
         {
@@ -138,21 +105,16 @@ namespace Android.Support.V4.App
                 manager.Remove(this);
         }
 
-        public virtual void DismissAllowingStateLoss()
+        internal override void CreateView()
         {
-            Dismiss();
-        }
-
-        internal override void CreateView(ViewGroup container)
-        {
-            if (container != null || !ShowsDialog)
+            if (!ShowsDialog)
             {
-                base.CreateView(container);
+                base.CreateView();
                 return;
             }
             Dialog = OnCreateDialog(null);
             Dialog.SetCancelable(_cancelable);
-            base.CreateView(null);
+            base.CreateView();
             if (View != null)
                 Dialog.SetContentView(View);
             Dialog.DismissEvent += (s, e) =>
@@ -210,12 +172,6 @@ namespace Android.Support.V4.App
                 return _added.LastOrDefault(f => f.Tag == tag);
         }
 
-        public Fragment FindFragmentById(int id)
-        {
-            lock (_added)
-                return _added.LastOrDefault(f => f.Id == id);
-        }
-
         public bool ExecutePendingTransactions()
         {
             Action[] ops;
@@ -236,19 +192,18 @@ namespace Android.Support.V4.App
             Device.Require().Post(() => ExecutePendingTransactions());
         }
 
-        internal void AddNow(Fragment fragment, string tag, int containerViewId)
+        internal void AddNow(Fragment fragment, string tag)
         {
             if (_activity.IsDestroyed)
                 return;
             fragment.Activity = _activity;
             fragment.Tag = tag;
-            fragment.Id = containerViewId;
             lock (_added)
                 _added.Add(fragment);
             fragment.IsAdded = true;
             fragment.OnAttach(_activity);
             fragment.OnCreate(null);
-            fragment.CreateView(containerViewId == 0 ? null : _activity.FindViewById<ViewGroup>(containerViewId));
+            fragment.CreateView();
             fragment.OnActivityCreated(null);
             fragment.OnStart();
             fragment.OnResume();
@@ -299,45 +254,7 @@ namespace Android.Support.V4.App
 
         public FragmentTransaction Add(Fragment fragment, string tag)
         {
-            _ops.Add(() => _manager.AddNow(fragment, tag, 0));
-            return this;
-        }
-
-        public FragmentTransaction Add(int containerViewId, Fragment fragment)
-        {
-            return Add(containerViewId, fragment, null);
-        }
-
-        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
-        {
-            _ops.Add(() => _manager.AddNow(fragment, tag, containerViewId));
-            return this;
-        }
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment)
-        {
-            return Replace(containerViewId, fragment, null);
-        }
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-        {
-            _ops.Add(() =>
-            {
-                foreach (var f in _manager.Fragments.Where(f => f.Id == containerViewId))
-                    _manager.RemoveNow(f);
-                _manager.AddNow(fragment, tag, containerViewId);
-            });
-            return this;
-        }
-
-        public FragmentTransaction Remove(Fragment fragment)
-        {
-            _ops.Add(() => _manager.RemoveNow(fragment));
-            return this;
-        }
-
-        public FragmentTransaction AddToBackStack(string name)
-        {
+            _ops.Add(() => _manager.AddNow(fragment, tag));
             return this;
         }
 
@@ -364,11 +281,6 @@ namespace Android.Support.V4.App
         {
         }
 
-        protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public FragmentManager SupportFragmentManager { get { return _fragments ?? (_fragments = new FragmentManager(this)); } }
 
         internal override void OnDestroyedByHost()
@@ -377,83 +289,13 @@ namespace Android.Support.V4.App
                 _fragments.DestroyAll();
         }
     }
-
-    public class ActivityCompat : Android.Support.V4.Content.ContextCompat
-    {
-        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
-        {
-            activity.RequestPermissions(permissions, requestCode);
-        }
-
-        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission)
-        {
-            return activity.ShouldShowRequestPermissionRationale(permission);
-        }
-    }
-
-    public class NotificationCompat : Java.Lang.Object
-    {
-        public const int PriorityMin = -2;
-        public const int PriorityLow = -1;
-        public const int PriorityDefault = 0;
-        public const int PriorityHigh = 1;
-        public const int PriorityMax = 2;
-
-        public class Builder : Java.Lang.Object
-        {
-            readonly Notification.Builder _builder;
-
-            public Builder(Context context)
-            {
-                _builder = new Notification.Builder(context);
-            }
-
-            public Builder(Context context, string channelId)
-            {
-                _builder = new Notification.Builder(context, channelId);
-            }
-
-            public Builder SetSmallIcon(int icon) { _builder.SetSmallIcon(icon); return this; }
-            public Builder SetContentTitle(string title) { _builder.SetContentTitle(title); return this; }
-            public Builder SetContentText(string text) { _builder.SetContentText(text); return this; }
-            public Builder SetContentIntent(PendingIntent intent) { _builder.SetContentIntent(intent); return this; }
-            public Builder SetAutoCancel(bool autoCancel) { _builder.SetAutoCancel(autoCancel); return this; }
-            public Builder SetOngoing(bool ongoing) { _builder.SetOngoing(ongoing); return this; }
-            public Builder SetPriority(int priority) { return this; }
-            public Builder SetChannelId(string channelId) { _builder.SetChannelId(channelId); return this; }
-            public Notification Build() { return _builder.Build(); }
-        }
-    }
-
-    public sealed class NotificationManagerCompat : Java.Lang.Object
-    {
-        readonly NotificationManager _manager;
-
-        NotificationManagerCompat(NotificationManager manager)
-        {
-            _manager = manager;
-        }
-
-        public static NotificationManagerCompat From(Context context)
-        {
-            return new NotificationManagerCompat((NotificationManager)context.GetSystemService(Context.NotificationService));
-        }
-
-        public void Notify(int id, Notification notification) { _manager.Notify(id, notification); }
-        public void Cancel(int id) { _manager.Cancel(id); }
-        public void CancelAll() { _manager.CancelAll(); }
-    }
 }
 
 namespace Android.Support.V4.Content
 {
+    // Named in the app's using lines only.
     public class ContextCompat : Java.Lang.Object
     {
-        /// <summary>What the device's settings grant (Device.GrantedPermissions).</summary>
-        public static Permission CheckSelfPermission(Context context, string permission)
-        {
-            return context.CheckSelfPermission(permission);
-        }
     }
 }
 
@@ -475,31 +317,16 @@ namespace Android.Support.V4.Widget
 
 namespace Android.Support.V7.App
 {
-    /// <summary>The action bar of an AppCompatActivity: title and colours are kept, nothing is drawn.</summary>
+    /// <summary>The action bar of an AppCompatActivity: its background is kept, nothing is drawn.</summary>
     public class ActionBar : Java.Lang.Object
     {
-        readonly AppCompatActivity _activity;
-
-        internal ActionBar(AppCompatActivity activity)
+        internal ActionBar()
         {
-            _activity = activity;
         }
 
-        public string Title
-        {
-            get { return _activity.Title; }
-            set { _activity.Title = value; }
-        }
-
-        public string Subtitle { get; set; }
-        public bool IsShowing { get; private set; } = true;
         public Drawable Background { get; private set; }
-        public bool DisplayHomeAsUpEnabled { get; private set; }
 
         public void SetBackgroundDrawable(Drawable d) { Background = d; }
-        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) { DisplayHomeAsUpEnabled = showHomeAsUp; }
-        public void Show() { IsShowing = true; }
-        public void Hide() { IsShowing = false; }
     }
 
     public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
@@ -510,11 +337,6 @@ namespace Android.Support.V7.App
         {
         }
 
-        protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
-        public ActionBar SupportActionBar { get { return _actionBar ?? (_actionBar = new ActionBar(this)); } }
+        public ActionBar SupportActionBar { get { return _actionBar ?? (_actionBar = new ActionBar()); } }
     }
 }

@@ -11,10 +11,7 @@ namespace Android.Text
     [Flags]
     public enum SpanTypes
     {
-        InclusiveExclusive = 0x11,
-        InclusiveInclusive = 0x12,
-        ExclusiveExclusive = 0x21,
-        ExclusiveInclusive = 0x22
+        ExclusiveExclusive = 0x21
     }
 
     public class TextChangedEventArgs : EventArgs
@@ -49,11 +46,6 @@ namespace Android.Text
         readonly System.Text.StringBuilder _text;
         readonly List<Tuple<Java.Lang.Object, int, int, SpanTypes>> _spans = new List<Tuple<Java.Lang.Object, int, int, SpanTypes>>();
 
-        public SpannableStringBuilder()
-            : this(string.Empty)
-        {
-        }
-
         public SpannableStringBuilder(string text)
         {
             _text = new System.Text.StringBuilder(text ?? string.Empty);
@@ -68,14 +60,6 @@ namespace Android.Text
             _spans.Add(Tuple.Create(what, start, end, flags));
         }
 
-        public SpannableStringBuilder Append(string text)
-        {
-            _text.Append(text);
-            return this;
-        }
-
-        public int Length() { return _text.Length; }
-        public char CharAt(int index) { return _text[index]; }
         public IEnumerator<char> GetEnumerator() { return _text.ToString().GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
         public override string ToString() { return _text.ToString(); }

@@ -7,7 +7,6 @@ using System.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.Host;
 using Android.OS;
 using Android.Runtime;
@@ -25,66 +24,25 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0,
-        CenterHorizontal = 0x01,
-        Left = 0x03,
-        Right = 0x05,
-        FillHorizontal = 0x07,
-        CenterVertical = 0x10,
-        Center = 0x11,
-        Top = 0x30,
-        Bottom = 0x50,
-        FillVertical = 0x70,
-        Fill = 0x77
+        Center = 0x11
     }
 
     [Flags]
     public enum SoftInput
     {
-        StateUnspecified = 0x00,
-        StateUnchanged = 0x01,
         StateHidden = 0x02,
-        StateAlwaysHidden = 0x03,
-        StateVisible = 0x04,
-        StateAlwaysVisible = 0x05,
-        AdjustUnspecified = 0x00,
-        AdjustResize = 0x10,
-        AdjustPan = 0x20,
-        AdjustNothing = 0x30
-    }
-
-    [Flags]
-    public enum WindowManagerFlags
-    {
-        KeepScreenOn = 0x00000080,
-        Fullscreen = 0x00000400,
-        Secure = 0x00002000
+        StateAlwaysHidden = 0x03
     }
 
     public enum MotionEventActions
     {
         Down = 0,
-        Up = 1,
-        Move = 2,
-        Cancel = 3,
-        Outside = 4,
-        PointerDown = 5,
-        PointerUp = 6,
-        Mask = 0xff
+        Up = 1
     }
 
     [Flags]
     public enum MetaKeyStates
     {
-        None = 0
-    }
-
-    public enum SurfaceOrientation
-    {
-        Rotation0 = 0,
-        Rotation90 = 1,
-        Rotation180 = 2,
-        Rotation270 = 3
     }
 
     public class InflateException : Java.Lang.RuntimeException
@@ -107,20 +65,14 @@ namespace Android.Views
 
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState)
         {
-            return new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, X = x, Y = y, RawX = x, RawY = y };
+            return new MotionEvent { Action = action, X = x, Y = y };
         }
 
         public MotionEventActions Action { get; private set; }
-        public MotionEventActions ActionMasked { get { return Action & MotionEventActions.Mask; } }
         public float X { get; private set; }
         public float Y { get; private set; }
-        public float RawX { get; private set; }
-        public float RawY { get; private set; }
-        public long DownTime { get; private set; }
-        public long EventTime { get; private set; }
         public float GetX() { return X; }
         public float GetY() { return Y; }
-        public void Recycle() { }
     }
 
     public class View : Java.Lang.Object
@@ -140,33 +92,20 @@ namespace Android.Views
         {
         }
 
-        protected View(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public Context Context { get; private set; }
         public Resources Resources { get { return Context.Resources; } }
         public int Id { get; set; } = NoId;
         public Java.Lang.Object Tag { get; set; }
         public ViewStates Visibility { get; set; } = ViewStates.Visible;
         public virtual bool Enabled { get; set; } = true;
-        public bool Focusable { get; set; }
-        public bool Clickable { get; set; }
-        public bool LongClickable { get; set; }
         public bool IsFocused { get; private set; }
-        public bool Selected { get; set; }
-        public string ContentDescription { get; set; }
         public int ScrollX { get; set; }
         public int ScrollY { get; set; }
         public IViewParent Parent { get { return _parent; } }
-        public View RootView { get { View v = this; while (v._parent != null) v = v._parent; return v; } }
         public virtual int Width { get { return 0; } }
         public virtual int Height { get { return 0; } }
-        public Drawable Background { get; set; }
         /// <summary>The colour given to SetBackgroundColor (what a driver reads; nothing is drawn).</summary>
         internal Color? BackgroundColor { get; private set; }
-        internal int BackgroundResource { get; private set; }
 
         internal void SetParent(ViewGroup parent)
         {
@@ -174,10 +113,6 @@ namespace Android.Views
         }
 
         public IBinder ApplicationWindowToken { get { return WindowTokenBinder; } }
-        public IBinder WindowToken { get { return WindowTokenBinder; } }
-
-        /// <summary>Visible, and so are all its parents.</summary>
-        public bool IsShown { get { return IsShownInternal; } }
 
         internal bool IsShownInternal
         {
@@ -197,21 +132,7 @@ namespace Android.Views
             BackgroundColor = color;
         }
 
-        public void SetBackgroundResource(int resid)
-        {
-            BackgroundResource = resid;
-        }
-
-        public void SetBackgroundDrawable(Drawable d)
-        {
-            Background = d;
-        }
-
         public void Invalidate()
-        {
-        }
-
-        public void RequestLayout()
         {
         }
 
@@ -225,39 +146,7 @@ namespace Android.Views
             return true;
         }
 
-        public void ClearFocus()
-        {
-            IsFocused = false;
-        }
-
-        public bool Post(Action action)
-        {
-            Device.Require().Post(action);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            Device.Require().MainLooper.Enqueue(null, action, delayMillis, null);
-            return true;
-        }
-
         // ---- events ----
-
-        public interface IOnClickListener : IJavaObject
-        {
-            void OnClick(View v);
-        }
-
-        public class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled)
-            {
-                Handled = handled;
-            }
-
-            public bool Handled { get; set; }
-        }
 
         public class TouchEventArgs : EventArgs
         {
@@ -271,27 +160,12 @@ namespace Android.Views
             public MotionEvent Event { get; private set; }
         }
 
-        IOnClickListener _onClick;
-
         public event EventHandler Click;
-        public event EventHandler<LongClickEventArgs> LongClick;
         public event EventHandler<TouchEventArgs> Touch;
-
-        public void SetOnClickListener(IOnClickListener l)
-        {
-            _onClick = l;
-        }
-
-        public bool HasOnClickListeners { get { return _onClick != null || Click != null; } }
 
         public virtual bool PerformClick()
         {
             bool handled = false;
-            if (_onClick != null)
-            {
-                _onClick.OnClick(this);
-                handled = true;
-            }
             var h = Click;
             if (h != null)
             {
@@ -299,25 +173,6 @@ namespace Android.Views
                 handled = true;
             }
             return handled;
-        }
-
-        public bool CallOnClick()
-        {
-            return PerformClick();
-        }
-
-        /// <summary>LongClick handlers, else the context menu when the activity registered this view.</summary>
-        public bool PerformLongClick()
-        {
-            var h = LongClick;
-            if (h != null)
-            {
-                var e = new LongClickEventArgs(true);
-                h(this, e);
-                if (e.Handled)
-                    return true;
-            }
-            return ShowContextMenu();
         }
 
         internal bool DispatchTouch(MotionEvent e)
@@ -379,7 +234,6 @@ namespace Android.Views
             var tag = a.Text("tag");
             if (tag != null)
                 Tag = new Java.Lang.String(tag);
-            ContentDescription = a.Text("contentDescription");
         }
 
         public override string ToString()
@@ -401,17 +255,7 @@ namespace Android.Views
         {
         }
 
-        public ViewGroup(Context context, IAttributeSet attrs)
-            : base(context, attrs)
-        {
-        }
-
         public int ChildCount { get { return _children.Count; } }
-
-        public View GetChildAt(int index)
-        {
-            return index >= 0 && index < _children.Count ? _children[index] : null;
-        }
 
         public void AddView(View child)
         {
@@ -471,11 +315,6 @@ namespace Android.Views
             return activity != null ? activity.LayoutInflater : new LayoutInflater(context);
         }
 
-        public View Inflate(int resource, ViewGroup root)
-        {
-            return Inflate(resource, root, root != null);
-        }
-
         /// <summary>Builds the views of Resources/layout/&lt;name&gt;.xml (root returned when attached to it).</summary>
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
@@ -506,54 +345,26 @@ namespace Android.Views
     public interface IMenuItem : IJavaObject
     {
         int ItemId { get; }
-        int GroupId { get; }
-        int Order { get; }
         Java.Lang.ICharSequence TitleFormatted { get; }
         bool IsVisible { get; }
-        bool IsEnabled { get; }
-        bool IsCheckable { get; }
-        bool IsChecked { get; }
-        bool HasSubMenu { get; }
-        ISubMenu SubMenu { get; }
         IContextMenuContextMenuInfo MenuInfo { get; }
         IMenuItem SetTitle(int title);
-        IMenuItem SetTitle(string title);
         IMenuItem SetVisible(bool visible);
-        IMenuItem SetEnabled(bool enabled);
-        IMenuItem SetCheckable(bool checkable);
-        IMenuItem SetChecked(bool @checked);
-        IMenuItem SetIcon(int iconRes);
     }
 
     public interface IMenu : IJavaObject
     {
-        IMenuItem Add(string title);
-        IMenuItem Add(int titleRes);
         IMenuItem Add(int groupId, int itemId, int order, int titleRes);
-        IMenuItem Add(int groupId, int itemId, int order, string title);
         IMenuItem FindItem(int id);
         IMenuItem GetItem(int index);
-        int Size();
-        void Clear();
-        void RemoveItem(int id);
-        bool HasVisibleItems { get; }
-        void SetGroupVisible(int group, bool visible);
-        void SetGroupEnabled(int group, bool enabled);
-    }
-
-    public interface ISubMenu : IMenu
-    {
-        IMenuItem Item { get; }
     }
 
     public interface IContextMenu : IMenu
     {
-        IContextMenu SetHeaderTitle(string title);
-        IContextMenu SetHeaderTitle(int titleRes);
     }
 
     /// <summary>An options, context or sub menu: items kept in order (then as added).</summary>
-    internal sealed class MenuImpl : Java.Lang.Object, IContextMenu, ISubMenu
+    internal sealed class MenuImpl : Java.Lang.Object, IContextMenu
     {
         internal readonly List<MenuItemImpl> Items = new List<MenuItemImpl>();
 
@@ -565,8 +376,6 @@ namespace Android.Views
 
         internal Context Owner { get; private set; }
         internal IContextMenuContextMenuInfo Info { get; private set; }
-        internal string HeaderTitle { get; private set; }
-        public IMenuItem Item { get; internal set; }
 
         /// <summary>The items and their sub menus' items.</summary>
         internal IEnumerable<MenuItemImpl> AllItems
@@ -574,8 +383,6 @@ namespace Android.Views
             get { return Items.SelectMany(i => i.SubMenuImpl == null ? new[] { i } : new[] { i }.Concat(i.SubMenuImpl.AllItems)); }
         }
 
-        public IMenuItem Add(string title) { return Add(0, 0, 0, title); }
-        public IMenuItem Add(int titleRes) { return Add(0, 0, 0, titleRes); }
         public IMenuItem Add(int groupId, int itemId, int order, int titleRes) { return Add(groupId, itemId, order, Owner.GetString(titleRes)); }
 
         public IMenuItem Add(int groupId, int itemId, int order, string title)
@@ -598,13 +405,6 @@ namespace Android.Views
         }
 
         public int Size() { return Items.Count; }
-        public void Clear() { Items.Clear(); }
-        public void RemoveItem(int id) { Items.RemoveAll(i => i.ItemId == id); }
-        public bool HasVisibleItems { get { return Items.Any(i => i.IsVisible); } }
-        public void SetGroupVisible(int group, bool visible) { foreach (var i in Items.Where(i => i.GroupId == group)) i.SetVisible(visible); }
-        public void SetGroupEnabled(int group, bool enabled) { foreach (var i in Items.Where(i => i.GroupId == group)) i.SetEnabled(enabled); }
-        public IContextMenu SetHeaderTitle(string title) { HeaderTitle = title; return this; }
-        public IContextMenu SetHeaderTitle(int titleRes) { HeaderTitle = Owner.GetString(titleRes); return this; }
     }
 
     internal sealed class MenuItemImpl : Java.Lang.Object, IMenuItem
@@ -634,12 +434,9 @@ namespace Android.Views
         public bool IsEnabled { get; private set; }
         public bool IsCheckable { get; private set; }
         public bool IsChecked { get; private set; }
-        public bool HasSubMenu { get { return SubMenuImpl != null; } }
-        public ISubMenu SubMenu { get { return SubMenuImpl; } }
         public IContextMenuContextMenuInfo MenuInfo { get { return _menu.Info; } }
 
         public IMenuItem SetTitle(int title) { TitleText = _menu.Owner.GetString(title); return this; }
-        public IMenuItem SetTitle(string title) { TitleText = title; return this; }
         public IMenuItem SetVisible(bool visible) { IsVisible = visible; return this; }
         public IMenuItem SetEnabled(bool enabled) { IsEnabled = enabled; return this; }
         public IMenuItem SetCheckable(bool checkable) { IsCheckable = checkable; return this; }
@@ -658,15 +455,10 @@ namespace Android.Views
             _activity = activity;
         }
 
-        public Context Context { get { return _activity; } }
         public SoftInput SoftInputMode { get; private set; }
-        public WindowManagerFlags Flags { get; private set; }
         public View DecorView { get { return _activity.ContentRoot; } }
 
         public void SetSoftInputMode(SoftInput mode) { SoftInputMode = mode; }
-        public void AddFlags(WindowManagerFlags flags) { Flags |= flags; }
-        public void ClearFlags(WindowManagerFlags flags) { Flags &= ~flags; }
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) { Flags = (Flags & ~mask) | (flags & mask); }
     }
 
     public interface IWindowManager : IJavaObject
@@ -679,17 +471,12 @@ namespace Android.Views
         public Display DefaultDisplay { get; } = new Display();
     }
 
-    /// <summary>The stand-in's screen: 720 x 1280 at density 1.</summary>
+    /// <summary>The stand-in's screen: density 1.</summary>
     public class Display : Java.Lang.Object
     {
         internal Display()
         {
         }
-
-        public int DisplayId { get { return 0; } }
-        public SurfaceOrientation Rotation { get { return SurfaceOrientation.Rotation0; } }
-        public int Width { get { return DisplayMetrics.ScreenWidth; } }
-        public int Height { get { return DisplayMetrics.ScreenHeight; } }
 
         public void GetMetrics(DisplayMetrics outMetrics)
         {
@@ -703,16 +490,7 @@ namespace Android.Views.InputMethods
     [Flags]
     public enum HideSoftInputFlags
     {
-        None = 0,
-        ImplicitOnly = 1,
-        NotAlways = 2
-    }
-
-    [Flags]
-    public enum ShowFlags
-    {
-        Implicit = 1,
-        Forced = 2
+        None = 0
     }
 
     /// <summary>The stand-in has no soft keyboard: the calls answer as if it had been hidden or shown.</summary>
@@ -725,15 +503,6 @@ namespace Android.Views.InputMethods
         public bool HideSoftInputFromWindow(IBinder windowToken, HideSoftInputFlags flags)
         {
             return true;
-        }
-
-        public bool ShowSoftInput(View view, ShowFlags flags)
-        {
-            return true;
-        }
-
-        public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags)
-        {
         }
     }
 }

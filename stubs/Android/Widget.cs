@@ -39,9 +39,7 @@ namespace Android.Widget
 
         public enum BufferType
         {
-            Normal = 0,
-            Spannable = 1,
-            Editable = 2
+            Normal = 0
         }
 
         public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
@@ -62,17 +60,8 @@ namespace Android.Widget
         }
 
         public string Hint { get; set; }
-        public float TextSize { get; set; } = 14f;
-        public GravityFlags Gravity { get; set; }
-        internal Color? TextColor { get; private set; }
 
         public void SetText(string text, BufferType type) { SetTextCore(text, null); }
-        public void SetText(Java.Lang.ICharSequence text, BufferType type) { TextFormatted = text; }
-        public void SetText(int resid) { SetTextCore(Context.GetString(resid), null); }
-        public void SetText(int resid, BufferType type) { SetText(resid); }
-        public void Append(string text) { SetTextCore(_text + text, null); }
-        public void SetTextColor(Color color) { TextColor = color; }
-        public int Length() { return _text.Length; }
 
         /// <summary>As on Android, every change of the text tells the watchers (before, changed, after).</summary>
         protected virtual void SetTextCore(string text, Java.Lang.ICharSequence formatted)
@@ -104,21 +93,9 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context)
-            : base(context)
-        {
-        }
-
         public EditText(Context context, IAttributeSet attrs)
             : base(context, attrs)
         {
-        }
-
-        public int SelectionStart { get; private set; }
-
-        public void SetSelection(int index)
-        {
-            SelectionStart = index;
         }
     }
 
@@ -280,11 +257,6 @@ namespace Android.Widget
             ColorFilter = color;
         }
 
-        public void ClearColorFilter()
-        {
-            ColorFilter = null;
-        }
-
         internal override void ApplyAttributes(LayoutAttributes a)
         {
             base.ApplyAttributes(a);
@@ -300,18 +272,6 @@ namespace Android.Widget
             : base(context)
         {
         }
-    }
-
-    public class ProgressBar : View
-    {
-        public ProgressBar(Context context)
-            : base(context)
-        {
-        }
-
-        public int Progress { get; set; }
-        public int Max { get; set; } = 100;
-        public bool Indeterminate { get; set; }
     }
 
     public class LinearLayout : ViewGroup
@@ -330,14 +290,6 @@ namespace Android.Widget
         }
     }
 
-    public class RelativeLayout : ViewGroup
-    {
-        public RelativeLayout(Context context)
-            : base(context)
-        {
-        }
-    }
-
     public class ScrollView : FrameLayout
     {
         public ScrollView(Context context)
@@ -349,12 +301,8 @@ namespace Android.Widget
     public interface IAdapter : IJavaObject
     {
         int Count { get; }
-        bool HasStableIds { get; }
-        bool IsEmpty { get; }
-        int ViewTypeCount { get; }
         Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
-        int GetItemViewType(int position);
         View GetView(int position, View convertView, ViewGroup parent);
         void RegisterDataSetObserver(DataSetObserver observer);
         void UnregisterDataSetObserver(DataSetObserver observer);
@@ -362,13 +310,10 @@ namespace Android.Widget
 
     public interface IListAdapter : IAdapter
     {
-        bool AreAllItemsEnabled();
-        bool IsEnabled(int position);
     }
 
     public interface ISpinnerAdapter : IAdapter
     {
-        View GetDropDownView(int position, View convertView, ViewGroup parent);
     }
 
     public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
@@ -379,22 +324,10 @@ namespace Android.Widget
         {
         }
 
-        protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer)
-            : base(javaReference, transfer)
-        {
-        }
-
         public abstract int Count { get; }
         public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-
-        public virtual bool HasStableIds { get { return false; } }
-        public virtual bool IsEmpty { get { return Count == 0; } }
-        public virtual int ViewTypeCount { get { return 1; } }
-        public virtual int GetItemViewType(int position) { return 0; }
-        public virtual bool AreAllItemsEnabled() { return true; }
-        public virtual bool IsEnabled(int position) { return true; }
 
         public virtual View GetDropDownView(int position, View convertView, ViewGroup parent)
         {
@@ -425,17 +358,6 @@ namespace Android.Widget
             foreach (var o in Observers())
                 o.OnChanged();
         }
-
-        public virtual void NotifyDataSetInvalidated()
-        {
-            foreach (var o in Observers())
-                o.OnInvalidated();
-        }
-    }
-
-    public abstract class BaseAdapter<T> : BaseAdapter
-    {
-        public abstract T this[int position] { get; }
     }
 
     /// <summary>Shows each item's text in a TextView of the given layout.</summary>
@@ -460,8 +382,6 @@ namespace Android.Widget
             _fieldId = textViewResourceId;
         }
 
-        public Context Context { get { return _context; } }
-
         public override int Count { get { return Objects.Count; } }
         public override Java.Lang.Object GetItem(int position) { return Java.Lang.Object.Wrap(Objects[position]); }
         public override long GetItemId(int position) { return position; }
@@ -469,12 +389,6 @@ namespace Android.Widget
         public void SetDropDownViewResource(int resource)
         {
             _dropDownResource = resource;
-        }
-
-        public void Clear()
-        {
-            Objects.Clear();
-            NotifyDataSetChanged();
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)
@@ -505,11 +419,6 @@ namespace Android.Widget
 
     public class ArrayAdapter<T> : ArrayAdapter
     {
-        public ArrayAdapter(Context context, int textViewResourceId)
-            : base(context, textViewResourceId)
-        {
-        }
-
         public ArrayAdapter(Context context, int textViewResourceId, T[] objects)
             : this(context, textViewResourceId, (IList<T>)objects)
         {
@@ -519,46 +428,6 @@ namespace Android.Widget
             : base(context, textViewResourceId)
         {
             Objects.AddRange(objects.Cast<object>());
-        }
-
-        public ArrayAdapter(Context context, int resource, int textViewResourceId, IList<T> objects)
-            : base(context, resource, textViewResourceId)
-        {
-            Objects.AddRange(objects.Cast<object>());
-        }
-
-        public new T GetItem(int position)
-        {
-            return (T)Objects[position];
-        }
-
-        public int GetPosition(T item)
-        {
-            return Objects.IndexOf(item);
-        }
-
-        public void Add(T item)
-        {
-            Objects.Add(item);
-            NotifyDataSetChanged();
-        }
-
-        public void AddAll(ICollection<T> collection)
-        {
-            Objects.AddRange(collection.Cast<object>());
-            NotifyDataSetChanged();
-        }
-
-        public void Insert(T item, int index)
-        {
-            Objects.Insert(index, item);
-            NotifyDataSetChanged();
-        }
-
-        public void Remove(T item)
-        {
-            Objects.Remove(item);
-            NotifyDataSetChanged();
         }
     }
 
@@ -590,7 +459,6 @@ namespace Android.Widget
             readonly AdapterView _view;
             public Observer(AdapterView view) { _view = view; }
             public override void OnChanged() { _view.RequestRowsLayout(); }
-            public override void OnInvalidated() { _view.RequestRowsLayout(); }
         }
 
         internal IAdapter RawAdapter
@@ -653,15 +521,8 @@ namespace Android.Widget
         }
 
         public int Count { get { return _adapter == null ? 0 : _adapter.Count; } }
-        public int FirstVisiblePosition { get { return 0; } }
-        public int LastVisiblePosition { get { return Count - 1; } }
         public int SelectedItemPosition { get { return _selected; } }
-        public long SelectedItemId { get { return _selected >= 0 && _selected < Count ? _adapter.GetItemId(_selected) : long.MinValue; } }
         public Java.Lang.Object SelectedItem { get { return _selected >= 0 && _selected < Count ? _adapter.GetItem(_selected) : null; } }
-        public View SelectedView { get { return _selected >= 0 && _selected < Rows.Count ? Rows[_selected] : null; } }
-
-        public Java.Lang.Object GetItemAtPosition(int position) { return _adapter == null || position < 0 ? null : _adapter.GetItem(position); }
-        public long GetItemIdAtPosition(int position) { return _adapter == null || position < 0 ? long.MinValue : _adapter.GetItemId(position); }
 
         public virtual void SetSelection(int position)
         {
@@ -860,11 +721,6 @@ namespace Android.Widget
         }
 
         public bool FastScrollEnabled { get; set; }
-        public bool TextFilterEnabled { get; set; }
-
-        public void SmoothScrollToPosition(int position)
-        {
-        }
     }
 
     public class ListView : AbsListView
@@ -879,24 +735,6 @@ namespace Android.Widget
             get { return (IListAdapter)RawAdapter; }
             set { RawAdapter = value; }
         }
-
-        public int DividerHeight { get; set; }
-    }
-
-    public class GridView : AbsListView
-    {
-        public GridView(Context context)
-            : base(context)
-        {
-        }
-
-        public IListAdapter Adapter
-        {
-            get { return (IListAdapter)RawAdapter; }
-            set { RawAdapter = value; }
-        }
-
-        public int NumColumns { get; set; } = 1;
     }
 
     public class Spinner : AdapterView
@@ -913,8 +751,6 @@ namespace Android.Widget
         }
 
         internal override bool SelectsFirstRow { get { return true; } }
-
-        public string Prompt { get; set; }
     }
 
     /// <summary>Show() records the text on the device (Device.Toasts).</summary>
@@ -939,16 +775,6 @@ namespace Android.Widget
         public static Toast MakeText(Context context, int resId, ToastLength duration)
         {
             return new Toast(context.GetString(resId), duration);
-        }
-
-        public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration)
-        {
-            return new Toast(text == null ? null : text.ToString(), duration);
-        }
-
-        public void SetText(string text)
-        {
-            _text = text;
         }
 
         public void SetGravity(GravityFlags gravity, int xOffset, int yOffset)

@@ -55,6 +55,7 @@ namespace Android.Host
 
         void AddIds(Type resourceClass, string package)
         {
+            string owner = package == FrameworkPackage ? FrameworkPackage : "";
             foreach (var nested in resourceClass.GetNestedTypes())
             {
                 string kind = nested.Name.ToLowerInvariant();
@@ -62,9 +63,9 @@ namespace Android.Host
                 {
                     int id = (int)(f.IsLiteral ? f.GetRawConstantValue() : f.GetValue(null));
                     string name = package == FrameworkPackage ? f.Name.ToLowerInvariant() : f.Name;
-                    _byName[Key(package == FrameworkPackage ? FrameworkPackage : "", kind, name)] = id;
+                    _byName[Key(owner, kind, name)] = id;
                     if (!_byId.ContainsKey(id))
-                        _byId[id] = Tuple.Create(package == FrameworkPackage ? FrameworkPackage : "", kind, name);
+                        _byId[id] = Tuple.Create(owner, kind, name);
                 }
             }
         }
@@ -436,8 +437,6 @@ namespace Android.Host
             _el = el;
             _res = res;
         }
-
-        public int AttributeCount { get { return _el.Attributes().Count(); } }
 
         public string GetAttributeValue(string namespaceUri, string name)
         {

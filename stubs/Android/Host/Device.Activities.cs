@@ -29,7 +29,6 @@ namespace Android.Host
         /// <summary>StartActivity / StartActivityForResult of a context (any thread); the launch happens on the main looper.</summary>
         internal void StartFrom(Activity caller, Intent intent, int requestCode)
         {
-            Record(IntentList, intent);
             var type = intent.ComponentType;
             if (type == null && intent.ClassName != null)
                 throw new ActivityNotFoundException("Unable to find explicit activity class {" + PackageName + "/" + intent.ClassName + "}; have you declared this activity in your AndroidManifest.xml?");
@@ -224,11 +223,6 @@ namespace Android.Host
                 if (a.State != ActivityState.Destroyed && !a.IsFinishing)
                     a.CreateOptionsMenu();
             });
-        }
-
-        internal void InvalidateOptionsMenu(Activity a)
-        {
-            PostOptionsMenu(a);
         }
 
         void DismissDialogsOf(Activity a)

@@ -35,16 +35,16 @@ namespace Android.Host
     /// thread and then runs the messages that are due. An exception app code does not catch on the main thread
     /// goes to AndroidEnvironment.UnhandledExceptionRaiser first; unless a handler marks it handled it ends the
     /// run: <see cref="FatalException"/> is set and every later driving call throws <see cref="AppCrashedException"/>.</para>
-    /// <para>Act: <see cref="Tap(View)"/>, <see cref="LongTap(View)"/>, <see cref="Type(EditText, string)"/> (raises TextChanged),
+    /// <para>Act: <see cref="Tap(View)"/>, <see cref="Type(EditText, string)"/> (raises TextChanged),
     /// <see cref="ClickRow(AdapterView, int)"/>, <see cref="LongClickRow(AdapterView, int)"/> (long-click listener, else the
-    /// context menu when registered), <see cref="PickSpinnerRow(Spinner, int)"/>, <see cref="ChooseOptionsMenuItem(int)"/> /
-    /// by title, <see cref="ChooseContextMenuItem(int)"/> / by title, <see cref="PressDialogButton(DialogButtonType)"/> / by
-    /// text, <see cref="PressBack"/>, <see cref="TouchImage(ImageView, float, float)"/>. Views may be given by their id name.</para>
+    /// context menu when registered), <see cref="PickSpinnerRow(Spinner, int)"/>, <see cref="ChooseOptionsMenuItem(int)"/>,
+    /// <see cref="ChooseContextMenuItem(int)"/>, <see cref="PressDialogButton(DialogButtonType)"/> / by text,
+    /// <see cref="PressBack"/>, <see cref="TouchImage(ImageView, float, float)"/>. Views may be given by their id name.</para>
     /// <para>Read: <see cref="TopActivity"/>, <see cref="Activities"/>, <see cref="Title"/>, <see cref="View{T}(string)"/>,
     /// <see cref="Rows(AdapterView)"/>, <see cref="Toasts"/>, <see cref="Dialogs"/>, <see cref="Alert"/>,
     /// <see cref="DialogTitle"/>, <see cref="DialogMessage"/>, <see cref="DialogButtons"/>, <see cref="OptionsMenuItems"/>,
-    /// <see cref="ContextMenuItems"/>, <see cref="Notifications"/>, <see cref="Intents"/>, <see cref="ExternalIntents"/>,
-    /// <see cref="LogLines"/>, <see cref="Vibrations"/>, <see cref="FatalException"/>.</para>
+    /// <see cref="ContextMenuItems"/>, <see cref="Notifications"/>, <see cref="ExternalIntents"/>,
+    /// <see cref="FatalException"/>.</para>
     /// </summary>
     public sealed partial class Device
     {
@@ -67,8 +67,6 @@ namespace Android.Host
         public ScannedCard ScannedCard { get; set; }
         public ISet<string> GrantedPermissions { get; } = new HashSet<string>();
         public string AppFolder { get; set; }
-        /// <summary>Also write Android.Util.Log lines to the console.</summary>
-        public bool EchoLog { get; set; }
 
         // ---- state ----
         public Application Application { get; private set; }
@@ -83,10 +81,7 @@ namespace Android.Host
         internal readonly List<string> ToastList = new List<string>();
         internal readonly List<Dialog> DialogList = new List<Dialog>();
         internal readonly List<PostedNotification> NotificationList = new List<PostedNotification>();
-        internal readonly List<Intent> IntentList = new List<Intent>();
         internal readonly List<Intent> ExternalIntentList = new List<Intent>();
-        internal readonly List<string> LogList = new List<string>();
-        internal readonly List<long> VibrationList = new List<long>();
 
         public Device()
         {
@@ -226,7 +221,7 @@ namespace Android.Host
                 _pending.Clear();
             Stack.Clear();
             OpenContextMenu = null;
-            foreach (var list in new System.Collections.IList[] { DialogList, NotificationList, ToastList, IntentList, ExternalIntentList, LogList, VibrationList })
+            foreach (var list in new System.Collections.IList[] { DialogList, NotificationList, ToastList, ExternalIntentList })
             {
                 lock (list)
                     list.Clear();
@@ -342,11 +337,6 @@ namespace Android.Host
         public void RunOnMain(Action action)
         {
             Drive(action);
-        }
-
-        public T RunOnMain<T>(Func<T> func)
-        {
-            return Drive(func);
         }
 
         /// <summary>Runs the looper until the condition holds (true) or the timeout passes (false).</summary>
@@ -507,15 +497,8 @@ namespace Android.Host
 
         public IReadOnlyList<PostedNotification> Notifications { get { return Snapshot(NotificationList); } }
 
-        /// <summary>Every intent the app started (its own activities and others), oldest first.</summary>
-        public IReadOnlyList<Intent> Intents { get { return Snapshot(IntentList); } }
-
         /// <summary>Intents for other apps (VIEW of a URL, SEND, the speech recognizer ...).</summary>
         public IReadOnlyList<Intent> ExternalIntents { get { return Snapshot(ExternalIntentList); } }
-
-        public IReadOnlyList<string> LogLines { get { return Snapshot(LogList); } }
-
-        public IReadOnlyList<long> Vibrations { get { return Snapshot(VibrationList); } }
 
         /// <summary>The top activity's options menu as the user opens it (after OnPrepareOptionsMenu).</summary>
         public IReadOnlyList<IMenuItem> OptionsMenuItems()
@@ -555,11 +538,6 @@ namespace Android.Host
         public void Tap(string idName)
         {
             Tap(ViewNamed<View>(idName));
-        }
-
-        public void LongTap(View view)
-        {
-            Drive(() => { RequireUsable(view); view.PerformLongClick(); });
         }
 
         /// <summary>Replaces the text of the EditText as typing does (TextChanged is raised).</summary>
@@ -623,23 +601,13 @@ namespace Android.Host
 
         public void ChooseOptionsMenuItem(int itemId)
         {
-            ChooseOptionsMenuItem(m => m.ItemId == itemId, "id " + itemId);
-        }
-
-        public void ChooseOptionsMenuItem(string title)
-        {
-            ChooseOptionsMenuItem(m => m.TitleText == title, "'" + title + "'");
-        }
-
-        void ChooseOptionsMenuItem(Func<MenuItemImpl, bool> match, string what)
-        {
             Drive(() =>
             {
                 var a = TopActivity;
                 var menu = PreparedOptionsMenu(a);
-                var item = menu.AllItems.FirstOrDefault(match);
+                var item = menu.AllItems.FirstOrDefault(m => m.ItemId == itemId);
                 if (item == null || !item.IsVisible || !item.IsEnabled)
-                    throw new InvalidOperationException("The options menu of " + a.GetType().Name + " shows no item " + what + ".");
+                    throw new InvalidOperationException("The options menu of " + a.GetType().Name + " shows no item id " + itemId + ".");
                 a.OnOptionsItemSelected(item);
             });
         }
@@ -654,24 +622,14 @@ namespace Android.Host
 
         public void ChooseContextMenuItem(int itemId)
         {
-            ChooseContextMenuItem(m => m.ItemId == itemId, "id " + itemId);
-        }
-
-        public void ChooseContextMenuItem(string title)
-        {
-            ChooseContextMenuItem(m => m.TitleText == title, "'" + title + "'");
-        }
-
-        void ChooseContextMenuItem(Func<MenuItemImpl, bool> match, string what)
-        {
             Drive(() =>
             {
                 var open = OpenContextMenu;
                 if (open == null)
                     throw new InvalidOperationException("No context menu is open.");
-                var item = open.Menu.AllItems.FirstOrDefault(match);
+                var item = open.Menu.AllItems.FirstOrDefault(m => m.ItemId == itemId);
                 if (item == null || !item.IsVisible || !item.IsEnabled)
-                    throw new InvalidOperationException("The context menu shows no item " + what + ".");
+                    throw new InvalidOperationException("The context menu shows no item id " + itemId + ".");
                 OpenContextMenu = null;
                 open.Activity.OnContextItemSelected(item);
             });
@@ -772,7 +730,6 @@ namespace Android.Host
                     case Context.InputMethodService: service = new Android.Views.InputMethods.InputMethodManager(); break;
                     case Context.NotificationService: service = new NotificationManager(); break;
                     case Context.ConnectivityService: service = new Android.Net.ConnectivityManager(); break;
-                    case Context.VibratorService: service = new Vibrator(); break;
                     case Context.WindowService: service = new WindowManagerImpl(); break;
                     case Context.LayoutInflaterService: service = new LayoutInflater(Application); break;
                     default: return null;
@@ -785,13 +742,6 @@ namespace Android.Host
         internal void ShowToast(string text)
         {
             Record(ToastList, text);
-        }
-
-        internal void Log(string line)
-        {
-            Record(LogList, line);
-            if (EchoLog)
-                Console.WriteLine(line);
         }
 
         internal void ShowDialog(Dialog dialog)
@@ -822,12 +772,6 @@ namespace Android.Host
         {
             lock (NotificationList)
                 NotificationList.RemoveAll(p => p.Id == id && p.Tag == tag);
-        }
-
-        internal void CancelAllNotifications()
-        {
-            lock (NotificationList)
-                NotificationList.Clear();
         }
     }
 

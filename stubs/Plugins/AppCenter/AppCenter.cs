@@ -22,12 +22,6 @@ namespace Microsoft.AppCenter
             }
         }
 
-        /// <summary>The services that Start has turned on, in the order they were started.</summary>
-        public static IReadOnlyList<Type> StartedServices
-        {
-            get { lock (_lock) return _startedServices.ToArray(); }
-        }
-
         internal static bool IsStarted(Type service)
         {
             lock (_lock) return _startedServices.Contains(service);
