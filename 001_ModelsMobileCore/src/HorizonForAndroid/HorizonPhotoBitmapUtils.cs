@@ -27,7 +27,8 @@ namespace HorizonForAndroid
         /// <summary>
         /// Decodes with the largest power-of-two sample size that still keeps both sides at or
         /// above the requested size, so a 4000 by 3000 photo asked for at 1200 by 1200 decodes at
-        /// 2000 by 1500. ResizeImage then brings it down to the bound.
+        /// 2000 by 1500, then brings that down with ResizeImage: the result fits within reqWidth by
+        /// reqHeight, keeps its aspect ratio and is never enlarged.
         /// </summary>
         public static async Task<Bitmap> LoadScaledDownPhotoFromPathForDisplayAsync(string pathToPhoto, BitmapFactory.Options options, int reqWidth, int reqHeight)
         {
@@ -49,7 +50,12 @@ namespace HorizonForAndroid
             options.InSampleSize = inSampleSize;
             options.InJustDecodeBounds = false;
 
-            return await BitmapFactory.DecodeFileAsync(pathToPhoto, options);
+            var decoded = await BitmapFactory.DecodeFileAsync(pathToPhoto, options);
+            if (decoded == null || (decoded.Width <= reqWidth && decoded.Height <= reqHeight))
+                return decoded;
+
+            using (decoded)
+                return ResizeImage(decoded, reqWidth, reqHeight);
         }
 
         /// <summary>

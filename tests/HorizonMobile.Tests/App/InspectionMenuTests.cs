@@ -215,12 +215,12 @@ namespace HorizonMobile.Tests.App
         {
             Open(1001);
             D.CameraPicturePath = Picture(2000, 1500);
-            D.GalleryPicturePath = Picture(1300, 1300);
             Assert.Equal("The title page photo could not be set.", SetTitlePagePhoto("New Photo"));
 
             D.GrantedPermissions.UnionWith(new[] { "android.permission.CAMERA", "android.permission.READ_EXTERNAL_STORAGE", "android.permission.WRITE_EXTERNAL_STORAGE" });
-            Assert.Equal("The title page photo was set. 1000x750", SetTitlePagePhoto("New Photo"));
-            Assert.Equal("The title page photo was set. 650x650", SetTitlePagePhoto("Existing Photo"));
+            Assert.Equal("The title page photo was set. 640x480", SetTitlePagePhoto("New Photo"));
+            D.GalleryPicturePath = Picture(1500, 1000);
+            Assert.Equal("The title page photo was set. 640x427", SetTitlePagePhoto("Existing Photo"));
         }
 
         [Fact]
