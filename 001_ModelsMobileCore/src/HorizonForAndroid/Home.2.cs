@@ -97,6 +97,7 @@ namespace HorizonForAndroid
                     if (result)
                     {
                         DeleteAllLocalDiskCachesForRefresh();
+                        SetHomeContentView();
                         RunStartupRoutine();
                     }
                     return true;
@@ -626,7 +627,7 @@ namespace HorizonForAndroid
 
                 DeleteAllLocalDiskCachesForRefresh();
 
-                SetContentView(Resource.Layout.Home);
+                SetHomeContentView();
 
                 RunStartupRoutine();
             }

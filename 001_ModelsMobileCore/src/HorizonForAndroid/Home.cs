@@ -70,17 +70,23 @@ namespace HorizonForAndroid
                     });
                 }, TaskContinuationOptions.OnlyOnFaulted);
 
-            SetContentView(Resource.Layout.Home);
+            SetHomeContentView();
 
             // A title "Home" with version "2.1" becomes "Home (2.1)".
             this.Title = string.Format("{0} ({1})", Title, _app.GetVersionName());
 
             var c = _app.DataCache;
 
+            RunStartupRoutine();
+        }
+
+        // Home's layout with its logo's ten-tap handler; each setting of the layout makes a new logo.
+        void SetHomeContentView()
+        {
+            SetContentView(Resource.Layout.Home);
+
             var imgView = FindViewById<ImageView>(Resource.Id.logoImageView);
             imgView.Click += LogoImageView_Click;
-
-            RunStartupRoutine();
         }
 
         void LogoImageView_Click(object sender, EventArgs e)

@@ -185,11 +185,14 @@ namespace HorizonMobile.Tests.App
         }
 
         [Fact]
-        public void RefreshNeedsAConnectionThenReloadsAndItsFullSyncReplacesTheCache()
+        public void RefreshFromTheLoginScreenNeedsAConnectionThenReloadsAndItsFullSyncReplacesTheCache()
         {
             _h.LoginAs();
             Data(1001).NodesWithData.Add(PendingNode(1001));
             _h.App.WriteDataCacheToDisk();
+            _d.ChooseOptionsMenuItem(Resource.Id.menuitem_sync);
+            _d.PressDialogButton(Text(Resource.String.dlg_change_user_yes));
+            Assert.Null(_d.View("homeListView"));
             _d.NetworkConnected = false;
             _d.ChooseOptionsMenuItem(Resource.Id.menuitem_refresh2);
             Assert.Equal(Text(Resource.String.ToastOperationRequiresAnInternetConnection), _d.LastToast);
@@ -203,6 +206,22 @@ namespace HorizonMobile.Tests.App
             Assert.True(_h.App.ConstructInspectionDataCacheWriter().GetFromDisk().InspectionData.Single(i => i.InspectionID == 1001).NodesWithData.Single().IsSynced);
             Assert.Equal(3, _h.InspectionRows);
             Assert.Equal("cloud_up", CloudIcon(0));
+        }
+
+        [Fact]
+        public void TenLogoTapsToggleLoadTestingModeAfterALoginAndAfterARefresh()
+        {
+            _h.LoginAs();
+            for (int i = 0; i < 10; i++)
+                _d.Tap("logoImageView");
+            Assert.True(_h.App.LoadTestingModeOn);
+            Assert.Equal("DEV LOAD TESTING MODE ON = True", _d.LastToast);
+
+            _d.ChooseOptionsMenuItem(Resource.Id.menuitem_refresh2);
+            Assert.True(_d.RunUntil(() => _h.InspectionRows == 3));
+            for (int i = 0; i < 10; i++)
+                _d.Tap("logoImageView");
+            Assert.False(_h.App.LoadTestingModeOn);
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace HorizonMobile.Tests.Helpers
             Device.RunOnMain(() =>
             {
                 typeof(GlobalBaseActivity).GetField("_app", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(home, home.ApplicationContext);
-                home.SetContentView(Resource.Layout.Home);
+                typeof(Home).GetMethod("SetHomeContentView", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(home, null);
                 typeof(Home).GetMethod("RunStartupRoutine", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(home, null);
             });
             Device.Resume(home);
