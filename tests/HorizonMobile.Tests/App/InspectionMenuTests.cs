@@ -144,6 +144,18 @@ namespace HorizonMobile.Tests.App
         }
 
         [Fact]
+        public void TheHtmlLogOfASeededInspectionHoldsItsEntriesText()
+        {
+            Open(1002);
+            AddEntries(1);
+            D.ChooseOptionsMenuItem(Resource.Id.menu_item_push_syncNow);
+            Assert.True(D.RunUntil(() => _server.GetBytes("api/inspections/1002/htmllog") != null));
+            var html = System.Text.Encoding.UTF8.GetString(_server.GetBytes("api/inspections/1002/htmllog"));
+            Assert.Contains("Shingles are curling at the edges.", html);
+            Assert.Contains("The roof was inspected from the ground", html);
+        }
+
+        [Fact]
         public void TemplatesAreListedAndAnAppliedOneBringsItsItemsOnce()
         {
             Open(1001);
@@ -156,6 +168,7 @@ namespace HorizonMobile.Tests.App
             var data = _h.App.DataCache.InspectionData.GetInspectionDataForInspectionID(1001);
             Assert.Equal(new[] { 11011, 12011, 21011 }, data.NodesWithData.Select(n => (int)n.FK_NodeDropDownItemID).OrderBy(i => i));
             Assert.Equal(13011, data.CustomNotesWithData.Single().FK_CustomNoteID);
+            Assert.Contains("The roof was inspected from the ground", _h.App.ConstructHtmlReportBuilder().GetReportDataAsHtml(_h.App, true, _h.App.RWContext.Inspection, data));
 
             Choose(Resource.Id.menu_item_get_templates);
             D.ClickRow("templateListView", 0);
