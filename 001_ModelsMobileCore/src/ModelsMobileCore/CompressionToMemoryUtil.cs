@@ -9,7 +9,7 @@ namespace ModelsMobileCore
         {
             // Not disposed here; the caller owns the returned stream.
             var compressedMemoryStream = new MemoryStream();
-            using (GZipStream stream = new GZipStream(compressedMemoryStream, CompressionMode.Compress))
+            using (GZipStream stream = new GZipStream(compressedMemoryStream, CompressionMode.Compress, true))
             {
                 byte[] buffer = new byte[4096];
                 int numRead;
@@ -17,10 +17,11 @@ namespace ModelsMobileCore
                 {
                     stream.Write(buffer, 0, numRead);
                 }
-                // Closing the gzip stream flushes the final block and footer, and by default also
-                // closes compressedMemoryStream, so the returned stream is already closed.
+                // Closing the gzip stream flushes the final block and footer; compressedMemoryStream
+                // is left open and rewound so the caller can read it.
                 stream.Close();
             }
+            compressedMemoryStream.Position = 0;
             return compressedMemoryStream;
         }
 

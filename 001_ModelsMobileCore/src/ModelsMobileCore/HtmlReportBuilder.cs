@@ -174,8 +174,9 @@ namespace ModelsMobileCore
             else
             {
                 // The classification name is looked up from the app's category data by ID, rather
-                // than taken from the resolved structure.
-                string ClassNameString = app.Categories.GetClassifications().FirstOrDefault(classItem => classItem.PK_ClassificationID == nameResolutionStruct.PK_ClassificationID).Name;
+                // than taken from the resolved structure. The "Hidden" fallback's classification 0
+                // has none, so its name stays empty.
+                string ClassNameString = app.Categories.GetClassifications().FirstOrDefault(classItem => classItem.PK_ClassificationID == nameResolutionStruct.PK_ClassificationID)?.Name;
 
                 string returnItemName = nameResolutionStruct.ItemName;
                 //if node is empty, then we're dealing with a root level node, so print the whole thing.

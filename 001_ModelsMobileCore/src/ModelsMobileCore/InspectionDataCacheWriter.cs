@@ -26,14 +26,13 @@ namespace ModelsMobileCore
         {
             try
             {
-                // Any exception while writing is swallowed, so a failed write leaves the previous
-                // file contents in place and the caller is not told.
+                // A failed write leaves the previous file contents in place and is logged, not
+                // rethrown.
                 _fileWriter.WriteTextFile(INSPECTIONDATACACHEFILENAME, _serializer.Serialize(cache));
             }
             catch (Exception ex)
             {
-
-                string message = ex.Message;
+                _errorLogger.LogException("Error writing InspectionDataCache to disk", ex.Message, ex.StackTrace);
             }
         }
 

@@ -38,9 +38,8 @@ namespace ModelsMobileCore
 			};
 			worker.RunWorkerCompleted += delegate (object s, RunWorkerCompletedEventArgs args)
 			{
-				// Published even when DoWork threw, in which case userAttribs is still the
-				// default-constructed instance.
-				_messageHub.Publish(new JSONUserAttributeMessage(this, userAttribs));
+				// When DoWork threw, null is published, so the caller keeps no default attributes.
+				_messageHub.Publish(new JSONUserAttributeMessage(this, args.Error == null ? userAttribs : null));
 			};
 			worker.RunWorkerAsync();
 		}

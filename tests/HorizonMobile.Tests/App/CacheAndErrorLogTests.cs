@@ -61,6 +61,11 @@ namespace HorizonMobile.Tests.App
             Assert.Equal("Bang", log.Errors[1].ErrorMessage);
             var publicCopy = File.ReadAllText(Path.Combine(_h.DataFolder, "sdcard", app.ConstructErrorLogger().ERRORLOGFILENAME));
             Assert.Equal(2, app.ConstructSerializer().Deserialize<HorizonErrorLog>(publicCopy).Errors.Count);
+
+            // A cache that cannot be written (a folder stands where its file goes) is logged.
+            Directory.CreateDirectory(Path.Combine(app.FilesDir.AbsolutePath, "InspectionDataCache"));
+            app.ConstructInspectionDataCacheWriter().WriteToDisk(new JSONSyncPackage());
+            Assert.Equal("Error writing InspectionDataCache to disk", app.ConstructErrorLogger().GetFromDisk().Errors[2].CustomMessage);
         }
     }
 }

@@ -73,6 +73,16 @@ namespace HorizonMobile.Tests.Library
         }
 
         [Fact]
+        public void ACustomNoteOfAnInspectionMissingFromTheCacheIsReportedAsHidden()
+        {
+            var app = App(NoteData(500, 1, 1, 100));
+            var data = app.DataCache.InspectionData[0];
+            app.DataCache.InspectionData.Clear();
+
+            Assert.Contains("\\General\\<b>Hidden</b>", new HtmlReportBuilder().GetReportDataAsHtml(app, false, Details, data));
+        }
+
+        [Fact]
         public void ReportFailureComesBackAsText()
         {
             var app = App();

@@ -46,6 +46,11 @@ namespace HorizonMobile.Tests.Library
             byte[] compressed = helper.InMemorySerializeAndCompress(package);
             Assert.Equal(new byte[] { 0x1f, 0x8b }, compressed[..2]);
             AssertSamePackage(package, helper.InMemoryDeserializeAndDecompress<JSONSyncPackage>(compressed));
+
+            // The compressed stream itself can be read back, from its start.
+            var compresser = new CompressionToMemoryUtil();
+            var stream = compresser.DecompressToStream(compresser.CompressToStream(new MemoryStream(compressed)));
+            Assert.Equal(compressed, ((MemoryStream)stream).ToArray());
         }
 
         [Fact]

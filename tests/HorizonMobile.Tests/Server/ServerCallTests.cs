@@ -107,6 +107,11 @@ namespace HorizonMobile.Tests.Server
 
             Assert.True(attributes.HideStdCats);
             Assert.Equal(10, attributes.DefaultCategory);
+
+            // A failed request publishes no attributes.
+            message = ServerFixture.NextMessage<JSONUserAttributeMessage>(_hub);
+            new UserAttributeLogic(_hub, new HttpUtil(), _serializer, ServerFixture.UnreachableRESTUrls()).GetUserAttributesAsync(User2);
+            Assert.Null((await message).Content);
         }
 
         [Fact]
