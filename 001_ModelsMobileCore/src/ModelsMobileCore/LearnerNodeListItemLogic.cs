@@ -11,7 +11,8 @@ namespace ModelsMobileCore
         /// <summary>
         /// Workaround to make sure that when we are generating the Learner list that only the first NodeDropDownItem is counted for progress when it shows on the Learner for the Loc,Cat,SubCategory combinations
         /// </summary>
-        public static int LastNodeIDProgressCounted = 0;
+        [ThreadStatic]
+        public static int LastNodeIDProgressCounted;
         public LearnerNodeListItemLogic(iHorizonMobileApp app)
         {
             _app = app;
@@ -63,8 +64,8 @@ namespace ModelsMobileCore
                 }
 
                 // Reset so the next call scores its first node even if it matches the last node
-                // scored here. The field is static, so every instance and concurrent task shares
-                // it.
+                // scored here. The field is per thread, so tasks running at the same time each
+                // keep their own.
                 LastNodeIDProgressCounted = 0;
                 return listItem;
             });

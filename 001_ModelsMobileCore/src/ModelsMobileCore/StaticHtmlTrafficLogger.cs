@@ -6,6 +6,7 @@ namespace ModelsMobileCore
     {
         public static  DateTime TrackingStartTime = DateTime.Now;
         public static long TotalBytes;
+        static readonly object _lock = new object();
 
         public static double TotalMegabytes
         {
@@ -20,12 +21,15 @@ namespace ModelsMobileCore
 public static void LogHtmlTraffic(string activityDetail, long byteSize)
         {
             // The clock restarts on the first bytes after a zero total, so logging 0 bytes leaves
-            // it running from its old start.
-            if (TotalBytes == 0)
+            // it running from its old start. Calls from several threads take turns.
+            lock (_lock)
             {
-                TrackingStartTime = DateTime.Now;
+                if (TotalBytes == 0)
+                {
+                    TrackingStartTime = DateTime.Now;
+                }
+                TotalBytes += byteSize;
             }
-            TotalBytes += byteSize;
             Console.WriteLine(activityDetail + " " + byteSize);
         }
     }
