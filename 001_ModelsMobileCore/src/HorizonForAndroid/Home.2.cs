@@ -265,7 +265,10 @@ namespace HorizonForAndroid
                     _app.ConstructInspectionDataCacheWriter().WriteToDisk(_app.DataCache);
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                _app.ConstructErrorLogger().LogException("Error in InitialLoadInspectionDataCache", ex.Message, ex.StackTrace);
+            }
 
             _app.DataCache.PlaceDefaultInspectionsInPackage(_app.Inspections);            
         }

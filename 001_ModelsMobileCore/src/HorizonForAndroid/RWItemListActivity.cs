@@ -332,7 +332,7 @@ namespace HorizonForAndroid
                         Task.Factory.StartNew (async () => {                            
                             System.Console.Write ("starting autosync!!!");
                             var result = await AutoSync (packageForSync);
-                        }).ContinueWith (tsk => {
+                        }).Unwrap ().ContinueWith (tsk => {
                             var flat = tsk.Exception.Flatten ();
                             flat.Handle (ex => { 
                                 System.Console.WriteLine ("ItemClicked AutoSync error:" + ex.Message); 
@@ -348,7 +348,9 @@ namespace HorizonForAndroid
                 var listView = FindViewById<ListView>(Resource.Id.bgListView);
                 var itemAdapter = listView.Adapter as ItemListAdapter;
                 itemAdapter.NotifyDataSetChanged();
-            } catch {}
+            } catch (System.Exception ex) {
+                _app.ConstructErrorLogger().LogException("Error in ItemClicked", ex.Message, ex.StackTrace);
+            }
         }
         private async void listView_ItemClick (object sender, AdapterView.ItemClickEventArgs e)
         {

@@ -47,8 +47,8 @@ namespace HorizonForAndroid
             }
             catch (Exception e)
             {
-                // A failure here only leaves the list empty.
-                var test = e.Message;
+                // A failure here leaves the list empty and is logged.
+                _app.ConstructErrorLogger().LogException("Error in BindAdapterToListView", e.Message, e.StackTrace);
             }
         }
     }

@@ -66,7 +66,7 @@ namespace HorizonForAndroid
         private void nextButton_Click(object sender, System.EventArgs e)
         {
             //Preventing multiple clicks.			
-            if (_isBeingDestroyed)
+            if (_isBeingDestroyed || IsFinishing)
             {
                 return;
             }
@@ -117,7 +117,7 @@ namespace HorizonForAndroid
         private void saveAndCloseButton_Click(object sender, System.EventArgs e)
         {
             //Preventing multiple clicks.			
-            if (_isBeingDestroyed)
+            if (_isBeingDestroyed || IsFinishing)
             {
                 return;
             }

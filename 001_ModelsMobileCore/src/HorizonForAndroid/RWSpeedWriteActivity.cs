@@ -366,7 +366,7 @@ namespace HorizonForAndroid
                 {
                     // The sync runs on a background task. Its faults are only written to the
                     // console and never reach the user.
-                    System.Threading.Tasks.Task.Factory.StartNew(async () => { await AutoSync(packageForSync); }).ContinueWith(tsk => { var ex = tsk.Exception.Flatten(); ex.Handle(errex => { Console.WriteLine("SpeedWrite ItemClicked AutoSync error:" + errex.Message); return true; }); }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+                    System.Threading.Tasks.TaskExtensions.Unwrap(System.Threading.Tasks.Task.Factory.StartNew(async () => { await AutoSync(packageForSync); })).ContinueWith(tsk => { var ex = tsk.Exception.Flatten(); ex.Handle(errex => { Console.WriteLine("SpeedWrite ItemClicked AutoSync error:" + errex.Message); return true; }); }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
                 }
                 else
                 {
