@@ -297,14 +297,14 @@ namespace HorizonForAndroid
             if (_itemEntryCounter >= 10)
             {
                 _itemEntryCounter = 0;
-                // The index is captured before the task starts, but RWContext.Inspection is read
-                // again inside the task. If the current inspection changes in between, the report
-                // pairs a different inspection with the data at this index.
-                var idx = this.DataCache.InspectionData.GetIndexForInspectionID(this.RWContext.Inspection.InspectionID);
+                // The inspection and its index are captured before the task starts, so a change of
+                // the current inspection in between does not pair it with another's data.
+                var inspection = this.RWContext.Inspection;
+                var idx = this.DataCache.InspectionData.GetIndexForInspectionID(inspection.InspectionID);
                 Task.Factory.StartNew(() =>
                 {
                     var loggingService = this.ConstructMobileEntryLoggingService();
-                    loggingService.LogMobileEntriesAsHtmlToRemoteServer(this.RWContext.Inspection.InspectionID, this.ConstructHtmlReportBuilder().GetReportDataAsHtml(this, true, this.RWContext.Inspection, this.DataCache.InspectionData[idx]));
+                    loggingService.LogMobileEntriesAsHtmlToRemoteServer(inspection.InspectionID, this.ConstructHtmlReportBuilder().GetReportDataAsHtml(this, true, inspection, this.DataCache.InspectionData[idx]));
                 }).ContinueWith(tsk =>
                 {
                     // This continuation only runs on a fault, so tsk.Exception is never null here.
@@ -559,14 +559,14 @@ namespace HorizonForAndroid
 
         #endregion
         /// <summary>
-        /// SetFlags(None) clears all flags, so Home is started without NEW_TASK or CLEAR_TOP.
-        /// Starting it from an Activity context keeps it in the current task.
+        /// Home is started with NEW_TASK, since the crash handler starts it from the Application
+        /// context, where Android requires that flag.
         /// </summary>
         public Intent ApplicationRestartedWithEmptyCachesHandler(Activity actForm)
         {
             var Home = new Intent(actForm, typeof(Home));
 
-            Home.SetFlags(ActivityFlags.None);
+            Home.SetFlags(ActivityFlags.NewTask);
             return Home;
         }
 

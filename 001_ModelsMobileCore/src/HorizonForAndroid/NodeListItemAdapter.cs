@@ -128,6 +128,8 @@ namespace HorizonForAndroid
                                          DisplayText = f.DisplayText,
                                          IsRequired = f.IsRequired,
                                          SortOrder = f.SortOrder,
+                                         NodeDropDownItems = f.NodeDropDownItems,
+                                         CustomNotes = f.CustomNotes
                                      }).ToList();
 
             NotifyDataSetChanged();

@@ -409,17 +409,27 @@ namespace HorizonForAndroid
 
                 // Negative button means a new camera photo, positive means an existing one from
                 // the gallery.
-                var takeResult = await TakeTitlePagePhoto();
-
-                tcs.SetResult(takeResult);
+                try
+                {
+                    tcs.SetResult(await TakeTitlePagePhoto());
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
             });
 
             builder.SetPositiveButton(Resource.String.existing_photo, async delegate
             {
 
-                var pickResult = await PickTitlePagePhoto();
-
-                tcs.SetResult(pickResult);
+                try
+                {
+                    tcs.SetResult(await PickTitlePagePhoto());
+                }
+                catch (Exception ex)
+                {
+                    tcs.SetException(ex);
+                }
             });
 
             builder.Show();

@@ -32,10 +32,10 @@ namespace HorizonForAndroid
         {
             base.OnResume();
             // Redraws the rows when coming back from the item list, since the data may have
-            // changed there.
+            // changed there. There is no adapter when binding it failed.
             var itemListItems = FindViewById<ListView>(Resource.Id.itemListItems);
             var nodeListItemAdapter = (NodeListItemAdapter)itemListItems.Adapter;
-            nodeListItemAdapter.NotifyDataSetChanged();
+            nodeListItemAdapter?.NotifyDataSetChanged();
         }
 
         protected override void OnCreate(Bundle bundle)
@@ -67,7 +67,7 @@ namespace HorizonForAndroid
             }
             catch (Exception e)
             {
-                var test = e.Message;
+                _app.ConstructErrorLogger().LogException("Error in BindAdapterToListView", e.Message, e.StackTrace);
             }
         }
 

@@ -33,6 +33,7 @@ namespace HorizonForAndroid
 
         protected override void Dispose(bool disposing)
         {
+            _messageHandler.RemoveCallbacksAndMessages(null);
             _messageHandler.Dispose();
             _messageHandler = null;
             

@@ -263,9 +263,9 @@ namespace HorizonForAndroid
             //Check to see if we should auto sync this inspection
             var packageForSync = _app.DataCache.GetPackageWithItemsAwaitingSync();
             // Auto sync is considered only when more than 5 items are waiting. A sync then starts
-            // when the skip counter is 0 or a multiple of 10, for example 0, 10 or 20. The counter
-            // only moves on the skip branch, so once it is 0 or a multiple of 10 it stays there,
-            // and every later call starts a sync.
+            // when the skip counter is 0 or a multiple of 10, for example 0, 10 or 20. A failed
+            // auto sync moves the counter to 1 (or 11, 21), so the next nine calls skip; a
+            // successful sync sets it back to 0.
             if (packageForSync.GetCountOfItemsAwaitingSync() > 5)
             {
                 //For some reason this didn't work right after inspection completed.
@@ -274,12 +274,12 @@ namespace HorizonForAndroid
                 if (_skippedAutoSyncs == 0 || _skippedAutoSyncs % 10 == 0)
                 {
 #pragma warning disable 4014
-                    // Fire-and-forget: StartNew with an async lambda returns a Task<Task>. The
-                    // continuation therefore only sees faults thrown before the lambda's first
-                    // await. Faults inside AutoSync are not observed here.
+                    // Fire-and-forget: StartNew with an async lambda returns a Task<Task>; Unwrap
+                    // gives the inner task, so the continuation also sees faults after its first
+                    // await.
                     Task.Factory.StartNew(async () => {
                             var res = await AutoSync(packageForSync);
-                        })
+                        }).Unwrap()
                         .ContinueWith(tsk =>
                         {
                             tsk.Exception.Flatten().Handle(ex =>
@@ -377,7 +377,7 @@ namespace HorizonForAndroid
             }
             catch (Exception ex)
             {
-                var message = ex.Message;
+                _app.ConstructErrorLogger().LogException("Error in BindAdapterToListView", ex.Message, ex.StackTrace);
             }
         }
 
@@ -529,15 +529,15 @@ namespace HorizonForAndroid
 
                             // When the note's node is not in the visible categories, the row falls
                             // back to category and classification names and the node name
-                            // "General". The classification lookup here dereferences
-                            // FirstOrDefault results without a null check.
+                            // "General"; names of a category or classification that is not
+                            // there stay empty.
                             if (itemInfo == null)
                             {//Impossible situation really, but just in case.
                                 itemInfo = new
                                 {
                                     NodeID = 0,
                                     CatName = hideFirst9TabAwareCategories.Where(c => c.PK_CategoryID == item.FK_CategoryID).Select(n => n.Name).FirstOrDefault() ?? "",
-                                    Classificationname = (hideFirst9TabAwareCategories.Where(c => c.PK_CategoryID == item.FK_CategoryID).FirstOrDefault()).Classifications.Where(r => r.PK_ClassificationID == item.FK_ClassificationID).FirstOrDefault().NameShort,
+                                    Classificationname = (hideFirst9TabAwareCategories.Where(c => c.PK_CategoryID == item.FK_CategoryID).FirstOrDefault())?.Classifications.Where(r => r.PK_ClassificationID == item.FK_ClassificationID).FirstOrDefault()?.NameShort,
                                     SubcatName = "",
                                     NodeName = "General",
 

@@ -234,6 +234,11 @@ namespace HorizonMobile.Tests.App
             Assert.Equal("The title page photo was set. 640x480", SetTitlePagePhoto("New Photo"));
             D.GalleryPicturePath = Picture(1500, 1000);
             Assert.Equal("The title page photo was set. 640x427", SetTitlePagePhoto("Existing Photo"));
+
+            // A picture that cannot be read ends in its error, told.
+            D.GalleryPicturePath = System.IO.Path.Combine(_h.DataFolder, "notes.jpg");
+            System.IO.File.WriteAllText(D.GalleryPicturePath, "not a picture");
+            Assert.Equal("Object reference not set to an instance of an object. 640x427", SetTitlePagePhoto("Existing Photo"));
         }
 
         [Fact]

@@ -142,6 +142,14 @@ namespace HorizonMobile.Tests.App
             Assert.IsType<RWNavNodesActivity>(D.TopActivity);
             Assert.Equal(2, _h.App.RWContext.ClassificationID);
             Assert.Equal("EXT\\Lim", D.View<TextView>("titlebarCatClass").Text);
+
+            // Without the inspection's data in the cache the node list opens with no rows.
+            D.PressBack();
+            _h.App.DataCache.InspectionData.RemoveAll(i => i.InspectionID == 1002);
+            D.Tap("classButtonPosition2");
+            D.RunUntilIdle();
+            Assert.IsType<RWNavNodesActivity>(D.TopActivity);
+            Assert.Empty(D.Rows("itemListItems"));
         }
 
         [Fact]
@@ -190,6 +198,10 @@ namespace HorizonMobile.Tests.App
             D.RunUntilIdle();
 
             Assert.Equal("Shingles (2 selected items) (1 photos) (*required)", Rows("itemListItems", Resource.Id.nodeDisplayText, Resource.Id.nodeSubText)[1]);
+
+            // A filtered list keeps each node's counts.
+            D.RunOnMain(() => ((NodeListItemAdapter)D.View<ListView>("itemListItems").Adapter).FilterNodes("shingles"));
+            Assert.Equal(new[] { "Shingles (2 selected items) (1 photos) (*required)" }, Rows("itemListItems", Resource.Id.nodeDisplayText, Resource.Id.nodeSubText));
         }
 
         [Fact]

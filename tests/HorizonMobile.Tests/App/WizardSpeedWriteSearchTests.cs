@@ -268,6 +268,16 @@ namespace HorizonMobile.Tests.App
             D.Type("searchText", "ro");
             D.RunUntilIdle();
             Assert.Equal(new[] { "Roofing\\Obs\\Shingles\\Curled shingles" }, SearchRows());
+
+            // The screen's adapter let go while a typed filter waits: that filter is dropped, later ones run.
+            D.Type("searchText", "moss");
+            D.RunOnMain(() => D.View<ListView>("listView").Adapter.Dispose());
+            D.RunFor(300);
+            D.PressBack();
+            D.ChooseOptionsMenuItem(Resource.Id.menu_item_search);
+            Run<RWSearchAllItemsListActivity>();
+            Assert.True(D.RunUntil(() => D.View<EditText>("searchText").Hint == "Type to filter items"));
+            Search("moss", 1);
         }
 
         [Fact]
@@ -275,9 +285,12 @@ namespace HorizonMobile.Tests.App
         {
             _h.LoginAs(ServerFixture.User2Name, ServerFixture.User2Password);
             Assert.True(D.RunUntil(() => _h.App.HideFirst9Tabs));
+            // A free-form note whose category the user no longer has is listed under General.
+            Inspection(2001).CustomNotesWithData.Add(new JSONCustomNoteWithData { ClientSideCustomNotesWithDataID = Guid.NewGuid(), FK_InspectionID = 2001, FK_CustomNoteID = 0, FK_CategoryID = 99, FK_ClassificationID = 1, FreeFormNote = "Loose item", Photos = new List<JSONPhoto>() });
             OpenSearch(2001, true);
-            Search("item", 3);
-            Assert.All(SearchRows(), r => Assert.StartsWith("Commercial\\", r));
+            Search("item", 4);
+            Assert.Equal("\\\\General\\Loose item [selected]", SearchRows()[0]);
+            Assert.All(SearchRows().Skip(1), r => Assert.StartsWith("Commercial\\", r));
         }
 
         [Fact]
