@@ -108,9 +108,9 @@ namespace ModelsMobileCore
         }
 
 
-        public static string Decrypt(string decryptedText, byte[] passwordBytes)
+        public static string Decrypt(string encryptedText, byte[] passwordBytes)
         {
-            byte[] bytesToBeDecrypted = Convert.FromBase64String(decryptedText);
+            byte[] bytesToBeDecrypted = Convert.FromBase64String(encryptedText);
 
             // Hash the password with SHA256
             passwordBytes = SHA256.Create().ComputeHash(passwordBytes);

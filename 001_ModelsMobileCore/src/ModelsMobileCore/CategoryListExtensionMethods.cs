@@ -187,15 +187,11 @@ namespace ModelsMobileCore
 
         public static string GetFullNamePathForCatAndClassID(this List<JSONCategory> list, int categoryID, int classID)
         {
-            string namePath = string.Empty;
-
-            namePath = ((from cat in list
+            // Null when the category or classification is not found.
+            return ((from cat in list
                          from classification in cat.Classifications
                          where cat.PK_CategoryID == categoryID && classification.PK_ClassificationID == classID
                              select cat.ShortName + "\\" + classification.NameShort).FirstOrDefault());
-
-            // Null when the category or classification is not found.
-            return namePath;
         }
 
         /// <summary>
@@ -243,8 +239,8 @@ namespace ModelsMobileCore
                 }
 
                 // Notes are matched by node ID only, regardless of category or classification.
-                IEnumerable<ModelsMobileCoreProtobuf.JSONCustomNoteWithData> customNodes = from c in inspectionData.CustomNotesWithData where c.PendingDelete == false && c.FK_NodeID == node.PK_NodeID select c;
-                countCustom = customNodes == null ? 0 : customNodes.Count();
+                IEnumerable<ModelsMobileCoreProtobuf.JSONCustomNoteWithData> customNotes = from c in inspectionData.CustomNotesWithData where c.PendingDelete == false && c.FK_NodeID == node.PK_NodeID select c;
+                countCustom = customNotes == null ? 0 : customNotes.Count();
                 
 
                 if (countDDItems == 0 && countCustom == 0)
@@ -283,8 +279,8 @@ namespace ModelsMobileCore
                     countDDItems = nodeDDIDs == null ? 0 : nodeDDIDs.Count();
                 }
 
-                IEnumerable<ModelsMobileCoreProtobuf.JSONCustomNoteWithData> customNodes = from c in inspectionData.CustomNotesWithData where c.PendingDelete == false && c.FK_NodeID == node.PK_NodeID select c;
-                countCustom = customNodes == null ? 0 : customNodes.Count();
+                IEnumerable<ModelsMobileCoreProtobuf.JSONCustomNoteWithData> customNotes = from c in inspectionData.CustomNotesWithData where c.PendingDelete == false && c.FK_NodeID == node.PK_NodeID select c;
+                countCustom = customNotes == null ? 0 : customNotes.Count();
 
 
                 if (countDDItems == 0 && countCustom == 0)
@@ -343,9 +339,7 @@ namespace ModelsMobileCore
         /// </summary>
         public static int CountTotalItems(this JSONCategory category, ModelsMobileCoreProtobuf.JSONInspectionData inspectionData)
         {
-            int count = 0;
-
-            return count;
+            return 0;
         }
 
         /// <summary>

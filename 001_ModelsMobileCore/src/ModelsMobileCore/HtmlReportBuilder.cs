@@ -140,9 +140,7 @@ namespace ModelsMobileCore
                 // Doubled braces are String.Format escapes, so the CSS blocks come out as single
                 // braces. The title is encoded as well, because report numbers and addresses are
                 // free text.
-                string returnHtmlStr = string.Format("<!DOCTYPE html>\n<html>\n<head>\n<title>{0}</title>\n<style>\nbody {{ font-family: 'arial', 'sans-serif'; margin: 14px; }}\n.w {{ margin-bottom: 14px; }}\ndiv.w div.i {{ margin-bottom:6px; margin-left:12px; }}\ndiv.w div.h {{ margin-bottom:6px; }}\n</style>\n</head>\n<body>\n{1}\n</body>\n</html>", HtmlText(String.Format("Horizon report {0}, {1}", inspectionDetails.ReportNumber, inspectionDetails.Address)), replistcontents.ToString());
-
-                return returnHtmlStr;
+                return string.Format("<!DOCTYPE html>\n<html>\n<head>\n<title>{0}</title>\n<style>\nbody {{ font-family: 'arial', 'sans-serif'; margin: 14px; }}\n.w {{ margin-bottom: 14px; }}\ndiv.w div.i {{ margin-bottom:6px; margin-left:12px; }}\ndiv.w div.h {{ margin-bottom:6px; }}\n</style>\n</head>\n<body>\n{1}\n</body>\n</html>", HtmlText(String.Format("Horizon report {0}, {1}", inspectionDetails.ReportNumber, inspectionDetails.Address)), replistcontents.ToString());
             }
             catch (Exception E)
             {

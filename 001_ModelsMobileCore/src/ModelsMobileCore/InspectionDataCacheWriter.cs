@@ -41,7 +41,7 @@ namespace ModelsMobileCore
             JSONSyncPackage package;
             try
             {
-                package = (JSONSyncPackage)_serializer.Deserialize(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
+                package = _serializer.Deserialize(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
             }
             catch
             {
@@ -49,7 +49,7 @@ namespace ModelsMobileCore
                 // with an all-zero UserID.
                 try
                 {
-                    package = (JSONSyncPackage)_serializer.Deserialize(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
+                    package = _serializer.Deserialize(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
                 }
                 catch (Exception ex)
                 {

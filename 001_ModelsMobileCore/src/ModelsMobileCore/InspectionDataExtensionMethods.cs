@@ -174,27 +174,27 @@ namespace ModelsMobileCore
             var packageToUpload = new JSONSyncPackage();
             packageToUpload.InspectionData = new List<JSONInspectionData>();
 
-            foreach (var id in package.InspectionData)
+            foreach (var inspectionData in package.InspectionData)
             {
                 var newInspectionData = new JSONInspectionData();
                 newInspectionData.CustomNotesWithData = new List<JSONCustomNoteWithData>();
                 newInspectionData.NodesWithData = new List<JSONNodeWithData>();
 
-                for (int i = 0; i < id.CustomNotesWithData.Count; i++)
+                for (int i = 0; i < inspectionData.CustomNotesWithData.Count; i++)
                 {
-                    if (!id.CustomNotesWithData[i].IsSynced)
+                    if (!inspectionData.CustomNotesWithData[i].IsSynced)
                     {
                         // Clone keeps the upload copy separate from the cached object, which the
                         // user may keep editing while the upload is in flight.
-                        newInspectionData.CustomNotesWithData.Add(id.CustomNotesWithData[i].Clone());
+                        newInspectionData.CustomNotesWithData.Add(inspectionData.CustomNotesWithData[i].Clone());
                     }
                 }
 
-                for (int i = 0; i < id.NodesWithData.Count; i++)
+                for (int i = 0; i < inspectionData.NodesWithData.Count; i++)
                 {
-                    if (!id.NodesWithData[i].IsSynced)
+                    if (!inspectionData.NodesWithData[i].IsSynced)
                     {
-                        newInspectionData.NodesWithData.Add(id.NodesWithData[i].Clone());
+                        newInspectionData.NodesWithData.Add(inspectionData.NodesWithData[i].Clone());
                     }
                 }
 
@@ -203,7 +203,7 @@ namespace ModelsMobileCore
                 if (newInspectionData.CustomNotesWithData.Count > 0
                     || newInspectionData.NodesWithData.Count > 0)
                 {
-                    newInspectionData.InspectionID = id.InspectionID;
+                    newInspectionData.InspectionID = inspectionData.InspectionID;
                     packageToUpload.InspectionData.Add(newInspectionData);
                 }
             }
@@ -248,15 +248,15 @@ namespace ModelsMobileCore
             var packageToUpload = new JSONSyncPackage();
             packageToUpload.InspectionData = new List<JSONInspectionData>();
 
-            foreach (var id in package.InspectionData)
+            foreach (var inspectionData in package.InspectionData)
             {
                 // This checks both lists. A single unsynced item in either one is enough to send
                 // the whole inspection as a clone.
-                var hasPendingCustomNote = id.CustomNotesWithData.Where(s => !s.IsSynced).Any();
-                var hasPendingNodeWithData = id.NodesWithData.Where(s => !s.IsSynced).Any();
+                var hasPendingCustomNote = inspectionData.CustomNotesWithData.Where(s => !s.IsSynced).Any();
+                var hasPendingNodeWithData = inspectionData.NodesWithData.Where(s => !s.IsSynced).Any();
 
                 if (hasPendingCustomNote || hasPendingNodeWithData)
-                    packageToUpload.InspectionData.Add(id.Clone());
+                    packageToUpload.InspectionData.Add(inspectionData.Clone());
             }
             return packageToUpload;
         }
@@ -285,14 +285,12 @@ namespace ModelsMobileCore
 
         public static JSONCustomNoteWithData GetCustomNoteWithDataForClientID(this List<JSONCustomNoteWithData> customNotesWithData, Guid id)
         {
-            var customNote = customNotesWithData.Where(c => c.ClientSideCustomNotesWithDataID == id).FirstOrDefault();
-            return customNote;
+            return customNotesWithData.Where(c => c.ClientSideCustomNotesWithDataID == id).FirstOrDefault();
         }
 
         public static JSONNodeWithData GetNodeWithDataForClientID(this List<JSONNodeWithData> nodeWithData, Guid id)
         {
-            var node = nodeWithData.Where(c => c.ClientSideNodeWithDataID == id).FirstOrDefault();
-            return node;
+            return nodeWithData.Where(c => c.ClientSideNodeWithDataID == id).FirstOrDefault();
         }
 
         public static void SetCustomNoteWithDataForClientID(this List<JSONCustomNoteWithData> customNotesWithData, JSONCustomNoteWithData item, Guid id)
@@ -602,29 +600,17 @@ namespace ModelsMobileCore
 
                 // Each saved copy of the same predefined note gets its own selected row, so one
                 // template can appear several times.
-                foreach (var i2 in matchingCustomNotesWithData)
+                foreach (var customNoteWithData in matchingCustomNotesWithData)
                 {
-                    var selected = false;
-                    // The leading asterisk marks custom-note rows in the display text.
-                    var displayText = string.Format("*{0}", currentCustomNote.Note);
-                    var freeform = string.Empty;
-                    Guid? clientID = null;
-                    int photoCount = 0;
-
-                    clientID = i2.ClientSideCustomNotesWithDataID;
-                    photoCount = i2.Photos.Count;
-                    selected = true;
-                    freeform = i2.FreeFormNote;
-
-
                     itemsForList.Add(new ItemForList()
                     {
-                        ClientID = clientID,
-                        DisplayText = displayText,
-                        PhotoCount = photoCount,
+                        ClientID = customNoteWithData.ClientSideCustomNotesWithDataID,
+                        // The leading asterisk marks custom-note rows in the display text.
+                        DisplayText = string.Format("*{0}", currentCustomNote.Note),
+                        PhotoCount = customNoteWithData.Photos.Count,
                         IsMyItem = true,
-                        Note = freeform,
-                        Selected = selected,
+                        Note = customNoteWithData.FreeFormNote,
+                        Selected = true,
                         ID = currentCustomNote.PK_CustomNoteID,
                         NativeSortOrder = currentCustomNote.SortOrder
                     });
@@ -662,15 +648,15 @@ namespace ModelsMobileCore
                 && c.FK_CustomNoteID == 0
                 && !c.PendingDelete).ToList();
 
-            foreach (var i3 in userCustomNotesWithData)
+            foreach (var userCustomNoteWithData in userCustomNotesWithData)
             {
                 itemsForList.Add(new ItemForList()
                 {
-                    ClientID = i3.ClientSideCustomNotesWithDataID,
-                    DisplayText = string.Format("*{0}", i3.FreeFormNote),
-                    PhotoCount = i3.Photos.Count,
+                    ClientID = userCustomNoteWithData.ClientSideCustomNotesWithDataID,
+                    DisplayText = string.Format("*{0}", userCustomNoteWithData.FreeFormNote),
+                    PhotoCount = userCustomNoteWithData.Photos.Count,
                     IsMyItem = true,
-                    Note = i3.FreeFormNote,
+                    Note = userCustomNoteWithData.FreeFormNote,
                     Selected = true,
                     ID = 0,
                     NativeSortOrder = 100000000
@@ -742,14 +728,12 @@ namespace ModelsMobileCore
         {
             // The Guid is compared with a nullable key. Items not yet written to the server have
             // no key, so they never match and the result is null.
-            var datum = data.CustomNotesWithData.Where(x => x.PK_CustomNotesWithDataID == id).FirstOrDefault();
-            return datum;
+            return data.CustomNotesWithData.Where(x => x.PK_CustomNotesWithDataID == id).FirstOrDefault();
         }
 
         public static JSONNodeWithData GetNodeWithData(this JSONInspectionData data, Guid id)
         {
-            var datum = data.NodesWithData.Where(x => x.PK_NodeWithDataID == id).FirstOrDefault();
-            return datum;
+            return data.NodesWithData.Where(x => x.PK_NodeWithDataID == id).FirstOrDefault();
         }
         #endregion
 

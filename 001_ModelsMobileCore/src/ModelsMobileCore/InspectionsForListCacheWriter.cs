@@ -32,7 +32,7 @@ namespace ModelsMobileCore
 			ModelsMobileCore.InspectionsForListPackage package;
 			try
 			{
-                package = (ModelsMobileCore.InspectionsForListPackage)_serializer.Deserialize<InspectionsForListPackage>(_fileWriter.ReadTextFile(INSPECTIONLISTCACHEFILENAME));
+                package = _serializer.Deserialize<InspectionsForListPackage>(_fileWriter.ReadTextFile(INSPECTIONLISTCACHEFILENAME));
 			}
 			catch
 			{

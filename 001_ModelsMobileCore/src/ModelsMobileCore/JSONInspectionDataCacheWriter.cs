@@ -48,13 +48,13 @@ namespace ModelsMobileCore
             JSONSyncPackage package;
             try
             {
-                package = (JSONSyncPackage)_serializer.Deserialize<JSONSyncPackage>(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
+                package = _serializer.Deserialize<JSONSyncPackage>(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
             }
             catch
             {
                 try
                 {
-                    package = (JSONSyncPackage)_serializer.Deserialize<JSONSyncPackage>(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
+                    package = _serializer.Deserialize<JSONSyncPackage>(_fileWriter.ReadTextFile(INSPECTIONDATACACHEFILENAME));
                 }
                 catch
                 {

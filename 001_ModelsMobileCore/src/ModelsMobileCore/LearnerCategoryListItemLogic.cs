@@ -31,7 +31,7 @@ namespace ModelsMobileCore
                                 .SelectMany(classification => classification.SubCategories, (classification, subcat) => new { classification, subcat })
                                 .SelectMany(a => a.subcat.Nodes, (a, node) => new { a, node })
                                 .SelectMany(a => a.node.NodeDropDownItems, (a, nodeDropDownItems) => new { a, nodeDropDownItems })
-                                .Where(a => a.a.a.classification.PK_ClassificationID == 3 && allEduNodeDropDownItems.Contains(a.nodeDropDownItems.PK_NodeDropDownItemID))
+                                .Where(a => a.a.a.classification.PK_ClassificationID == (int)Enums.Classification.Photos && allEduNodeDropDownItems.Contains(a.nodeDropDownItems.PK_NodeDropDownItemID))
                                 .Select(a => a.a.node).Distinct().ToList();
         }
 
@@ -50,7 +50,7 @@ namespace ModelsMobileCore
                             .SelectMany(classification => classification.SubCategories, (classification, subcat) => new { classification, subcat })
                             .SelectMany(a => a.subcat.Nodes, (a, node) => new { a, node })
                             .SelectMany(a => a.node.NodeDropDownItems, (a, nodeDropDownItems) => new { a, nodeDropDownItems })
-                            .Where(a => a.a.a.classification.PK_ClassificationID == 3 && allEduNodeDropDownItems.Contains(a.nodeDropDownItems.PK_NodeDropDownItemID))
+                            .Where(a => a.a.a.classification.PK_ClassificationID == (int)Enums.Classification.Photos && allEduNodeDropDownItems.Contains(a.nodeDropDownItems.PK_NodeDropDownItemID))
                             .Select(a => a.nodeDropDownItems).ToList();
         }
 
@@ -64,13 +64,13 @@ namespace ModelsMobileCore
             // Duplicates in this list do not inflate the count, since the filter below runs over
             // each photo once.
             var allNodeDDItemsInCat = GetNodeDropDownItemsInLearner(category).Select(n => n.PK_NodeDropDownItemID).ToList();
-            var eduPhotoCount = _app.LearnerData.AllEduPhotos.Where(d => allNodeDDItemsInCat.Contains(d.FK_NodeDropDownItemID)).Select(d => d.PK_EduPhotoID);
+            var eduPhotoIDs = _app.LearnerData.AllEduPhotos.Where(d => allNodeDDItemsInCat.Contains(d.FK_NodeDropDownItemID)).Select(d => d.PK_EduPhotoID);
             // Where never returns null, so this branch is never taken; an empty category yields 0
             // from Count.
-            if (eduPhotoCount == null)
+            if (eduPhotoIDs == null)
                 return 0;
             else
-                return eduPhotoCount.Count();
+                return eduPhotoIDs.Count();
         }
 
         /// <summary>
@@ -97,9 +97,7 @@ namespace ModelsMobileCore
             }
 
             // return the amount of nodes viewed tht have edu photos against the total number of nodes in the category with edu photos
-            var result = ((Double)nodesViewedCount / (Double)nodesWithEduPhotoCount) * 100;
-
-            return result;
+            return ((Double)nodesViewedCount / (Double)nodesWithEduPhotoCount) * 100;
         }
 
 	}

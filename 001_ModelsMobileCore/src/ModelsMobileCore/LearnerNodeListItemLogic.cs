@@ -41,8 +41,7 @@ namespace ModelsMobileCore
                     .Select(d => d.FK_NodeDropDownItemID)
                     .Distinct()
                     .ToDictionary(f => f);
-                // Only atypical items go to CalcProgress as the denominator set, whatever its
-                // parameter is called.
+                // Only atypical items go to CalcProgress as the denominator set.
                 List<int> allNonTypicalEduNodeDropDownItems = eduNodeWithNonTypicalPhoto.Keys.ToList();
 
                 // An unknown categoryID gives an empty list, so no header row and an empty result.
@@ -76,7 +75,7 @@ namespace ModelsMobileCore
         /// hits out of 4 atypical items is 75%, which gives level 4. Hits are not limited to
         /// atypical items, so the ratio can pass 100% and still gives 6.
         /// </summary>
-        public int CalcProgress(JSONNode node, List<int> allEduNodeDropDownItems)
+        public int CalcProgress(JSONNode node, List<int> allNonTypicalEduNodeDropDownItems)
         {
             // The flattened query yields one row per dropdown item, so a node's rows arrive
             // together. Only the first row gets a real level and the rest get 0; the GroupBy that
@@ -88,7 +87,7 @@ namespace ModelsMobileCore
 
             LastNodeIDProgressCounted = node.PK_NodeID;
             var hitCount = node.NodeDropDownItems.Where(f => _app.LearnerData.AllNodeDDItemHits.Contains(f.PK_NodeDropDownItemID))?.Count() ?? 0;
-            var totalCount = node.NodeDropDownItems.Where(n => allEduNodeDropDownItems.Contains(n.PK_NodeDropDownItemID))?.Count() ?? 0;
+            var totalCount = node.NodeDropDownItems.Where(n => allNonTypicalEduNodeDropDownItems.Contains(n.PK_NodeDropDownItemID))?.Count() ?? 0;
 
             // A node with no hits, or no atypical photos, starts at level 1.
             if (hitCount == 0 || totalCount == 0)

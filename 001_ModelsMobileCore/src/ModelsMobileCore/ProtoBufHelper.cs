@@ -42,8 +42,7 @@ namespace ModelsMobileCore
             using (var stream = new MemoryStream(data))
             {
                 InspectionDataCacheSerializer serializer = new InspectionDataCacheSerializer();
-                var dataObject = serializer.Deserialize(stream, null, typeof(JSONSyncPackage)) as JSONSyncPackage;
-                return dataObject;
+                return serializer.Deserialize(stream, null, typeof(JSONSyncPackage)) as JSONSyncPackage;
             }
         }
 
@@ -60,10 +59,10 @@ namespace ModelsMobileCore
             // DecompressToStream.
             using (MemoryStream Src = (MemoryStream)this._compresser.DecompressToStream(new MemoryStream(obj)))
             {
-                // The decompressed bytes are Base64 text, even though the variable is named json.
-                string json = Encoding.UTF8.GetString(Src.ToArray());
+                // The decompressed bytes are Base64 text.
+                string base64 = Encoding.UTF8.GetString(Src.ToArray());
                 Src.Dispose();
-                return this.Deserialize(json);
+                return this.Deserialize(base64);
             }
         }
     }

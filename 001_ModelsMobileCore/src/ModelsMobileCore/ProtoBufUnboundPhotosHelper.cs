@@ -50,8 +50,7 @@ namespace ModelsMobileCore
                 InspectionDataCacheSerializer serializer = new InspectionDataCacheSerializer();
                 // Returns null rather than throwing when the result is not an
                 // UnboundPhotoSyncPackage.
-                var dataObject = serializer.Deserialize(stream, null, typeof(UnboundPhotoSyncPackage)) as UnboundPhotoSyncPackage;
-                return dataObject;
+                return serializer.Deserialize(stream, null, typeof(UnboundPhotoSyncPackage)) as UnboundPhotoSyncPackage;
             }
         }
 
@@ -70,9 +69,9 @@ namespace ModelsMobileCore
             // InvalidCastException.
             using (MemoryStream Src = (MemoryStream)this._compresser.DecompressToStream(new MemoryStream(obj)))
             {
-                string json = Encoding.UTF8.GetString(Src.ToArray());
+                string base64 = Encoding.UTF8.GetString(Src.ToArray());
                 Src.Dispose();
-                return this.Deserialize(json);
+                return this.Deserialize(base64);
             }
         }
     }

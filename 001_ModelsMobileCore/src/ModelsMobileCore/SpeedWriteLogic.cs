@@ -59,9 +59,7 @@ namespace ModelsMobileCore
 
             // Drop-down items always come before custom notes. Within each group the order follows
             // the category tree, not the sort orders.
-            var concatedList = noteItems.Concat(myNoteItems);
-
-            return concatedList.ToList();
+            return noteItems.Concat(myNoteItems).ToList();
         }
 
         /// <summary>
@@ -182,9 +180,7 @@ namespace ModelsMobileCore
             // allReqNodes is a deferred query, so it is enumerated again here.
             var missingReqNodes = allReqNodes.Where(n => !nodeIDsWithData.Contains(n.OriginalNode.PK_NodeID));
 
-            var returnList = missingReqNodes.Select(n => n.ReqNode).ToList();
-
-            return returnList;
+            return missingReqNodes.Select(n => n.ReqNode).ToList();
         }
     }
 }

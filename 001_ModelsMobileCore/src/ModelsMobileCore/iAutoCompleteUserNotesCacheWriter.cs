@@ -5,7 +5,7 @@ namespace ModelsMobileCore
         /// <summary>
         /// Disk cache for autocomplete user notes, read back with GetFromDisk.
         /// </summary>
-        void WriteToDisk(AutoCompleteUserNotesPackage inspectionsForListPackage);
+        void WriteToDisk(AutoCompleteUserNotesPackage cache);
         AutoCompleteUserNotesPackage GetFromDisk();
     }
 }

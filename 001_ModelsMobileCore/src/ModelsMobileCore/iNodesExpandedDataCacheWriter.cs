@@ -5,7 +5,7 @@ namespace ModelsMobileCore
         /// <summary>
         /// Disk cache for expanded-node state, read back with GetFromDisk.
         /// </summary>
-        void WriteToDisk(NodesExpandedPackage inspectionsForListPackage);
+        void WriteToDisk(NodesExpandedPackage cache);
         NodesExpandedPackage GetFromDisk();
     }
 }
