@@ -229,7 +229,7 @@ namespace HorizonForAndroid
         public void ShowProgressNew(string message)
         {
             Task.Delay(100);
-            Android.Support.V4.App.FragmentTransaction transaction = (this).SupportFragmentManager.BeginTransaction();
+            Android.Support.V4.App.FragmentTransaction transaction = this.SupportFragmentManager.BeginTransaction();
             ProgressDialogFragment fragment = new ProgressDialogFragment(message);
             transaction.Add(fragment, "progressfragment");
             transaction.CommitAllowingStateLoss();
@@ -345,18 +345,18 @@ namespace HorizonForAndroid
         }
         void BindAdapterToListView(Android.App.Activity context, ListView listView)
         {
-            List<InspectionForList> tempList = new List<InspectionForList>();
+            List<InspectionForList> inspectionsWithData = new List<InspectionForList>();
             for (int i = 0; i < _app.Inspections.Count; i++)
             {
                 JSONInspectionData inspData = _app.DataCache.InspectionData.GetInspectionDataForInspectionID(_app.Inspections[i].InspectionID);
                 if (inspData != null)
                 {
-                    tempList.Add(_app.Inspections[i]);
+                    inspectionsWithData.Add(_app.Inspections[i]);
                 }
             }
 
             HomeListItemAdapter adapter = new HomeListItemAdapter(context);
-            adapter.Items = tempList;
+            adapter.Items = inspectionsWithData;
 
             listView.Adapter = adapter;             //NOTE: THIS ONE LINE CAUSES THE LIST VIEW TO DISPLAY THE LIST - THE ADAPTER FOLLOWS THE IENUMERABLE.COUNT INTERFACE
             listView.ItemClick -= listView_ItemClick;
@@ -413,9 +413,9 @@ namespace HorizonForAndroid
             {
                 _app.CurrentUserID = new Guid(login.UserID);
 
-                bool flag = false;
-                bool.TryParse(_app.ConstructAppConfigStringReaderWriter().ReadConfigString("HideFirst9Tabs"), out flag);
-                _app.HideFirst9Tabs = flag;
+                bool hideFirst9Tabs = false;
+                bool.TryParse(_app.ConstructAppConfigStringReaderWriter().ReadConfigString("HideFirst9Tabs"), out hideFirst9Tabs);
+                _app.HideFirst9Tabs = hideFirst9Tabs;
                 _app.CurrentUsername = login.Username;
 
                 await PopulateInspectionList();
@@ -461,9 +461,7 @@ namespace HorizonForAndroid
                 _app.LogAllMobileEntriesAsHtmlToRemoteServer(_app.DataCache.GetPackageWithFullInspectionsOwningAnyItemsAwaitingSync().InspectionData);
             }
 
-            JSONSyncPackage package = _app.DataCache;
-            package = package.GetPackageWithItemsAwaitingSync();
-            IHorizonSerializable serializer = _app.ConstructSerializer();
+            JSONSyncPackage package = _app.DataCache.GetPackageWithItemsAwaitingSync();
 
             package.UserID = _app.CurrentUserID;
             package = _app.ConstructHardwareInfoGetter().AssignDeviceInfoToSyncPackage(package);    
@@ -584,7 +582,7 @@ namespace HorizonForAndroid
         {
             this.Window.SetSoftInputMode(SoftInput.StateAlwaysHidden);
             InputMethodManager imm = (InputMethodManager) GetSystemService (Context.InputMethodService);
-			imm.HideSoftInputFromWindow (this.FindViewById<EditText>(Resource.Id.username).ApplicationWindowToken, 0);
+			imm.HideSoftInputFromWindow (this.FindViewById<EditText>(Resource.Id.username).ApplicationWindowToken, HideSoftInputFlags.None);
         }
         async void loginButton_Click(object sender, EventArgs e)
         {
@@ -596,15 +594,15 @@ namespace HorizonForAndroid
                 bool result = await RequiredInternetConnectionExists();
                 if (result)
                 {
-                    EditText editText = FindViewById<EditText>(Resource.Id.username);
-                    EditText editText2 = FindViewById<EditText>(Resource.Id.password);
+                    EditText usernameEditText = FindViewById<EditText>(Resource.Id.username);
+                    EditText passwordEditText = FindViewById<EditText>(Resource.Id.password);
                     ILoginService logic = _app.ConstructLoginService();
                     ShowProgressNew(this.GetString(Resource.String.login_authenticating));
 
-                    _usernameCandidate = editText.Text;
-                    _passwordCandidate = editText2.Text;
+                    _usernameCandidate = usernameEditText.Text;
+                    _passwordCandidate = passwordEditText.Text;
 
-                    HorizonLoginResult loginResult = await logic.LoginRemoteAsync(editText.Text, editText2.Text);
+                    HorizonLoginResult loginResult = await logic.LoginRemoteAsync(usernameEditText.Text, passwordEditText.Text);
                     LoginResultReturned(loginResult);
                 }
                 loginButton.Enabled = true;

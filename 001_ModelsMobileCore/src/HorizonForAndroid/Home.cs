@@ -52,7 +52,7 @@ namespace HorizonForAndroid
 
             // Warmup runs on a pool thread so connecting to the REST endpoints does not block the
             // UI thread; OnCreate does not wait for it.
-            var warmupTask = Task.Factory.StartNew(() =>
+            Task.Factory.StartNew(() =>
                 {
                     StaticWarmupConnection.Warmup(restUrls);
                 })
@@ -74,8 +74,6 @@ namespace HorizonForAndroid
 
             // A title "Home" with version "2.1" becomes "Home (2.1)".
             this.Title = string.Format("{0} ({1})", Title, _app.GetVersionName());
-
-            var c = _app.DataCache;
 
             RunStartupRoutine();
         }

@@ -138,8 +138,8 @@ namespace HorizonForAndroid
             // The restart runs after logging and outside the try block. If GetCurrentActivity
             // returns null, because SetCurrentActivity was never called, the Intent constructor or
             // Finish will throw here, inside the crash handler.
-            var Home = new HorizonForAndroidApp().ApplicationRestartedWithEmptyCachesHandler(this.GetCurrentActivity());
-            StartActivity(Home);
+            var homeIntent = new HorizonForAndroidApp().ApplicationRestartedWithEmptyCachesHandler(this.GetCurrentActivity());
+            StartActivity(homeIntent);
            this.GetCurrentActivity().Finish();
             
         }
@@ -229,8 +229,8 @@ namespace HorizonForAndroid
 		/// </summary>
 		public void InitTinyIoC()
 		{
-            ModelsMobileCore.IHardwareInfoGetter app;
-            if (TinyIoCContainer.Current.TryResolve<ModelsMobileCore.IHardwareInfoGetter>(new NamedParameterOverloads() { { "context", this}}, out app))
+            ModelsMobileCore.IHardwareInfoGetter hardwareInfoGetter;
+            if (TinyIoCContainer.Current.TryResolve<ModelsMobileCore.IHardwareInfoGetter>(new NamedParameterOverloads() { { "context", this}}, out hardwareInfoGetter))
             {
                 return;
 
@@ -327,7 +327,7 @@ namespace HorizonForAndroid
         public void LogAllMobileEntriesAsHtmlToRemoteServer(List<ModelsMobileCoreProtobuf.JSONInspectionData> inspectionsForLogging)
         {
 
-            var task = Task.Factory.StartNew(() =>
+            Task.Factory.StartNew(() =>
             {
                 var loggingService = this.ConstructMobileEntryLoggingService();
 
@@ -564,10 +564,10 @@ namespace HorizonForAndroid
         /// </summary>
         public Intent ApplicationRestartedWithEmptyCachesHandler(Activity actForm)
         {
-            var Home = new Intent(actForm, typeof(Home));
+            var homeIntent = new Intent(actForm, typeof(Home));
 
-            Home.SetFlags(ActivityFlags.NewTask);
-            return Home;
+            homeIntent.SetFlags(ActivityFlags.NewTask);
+            return homeIntent;
         }
 
     }
@@ -631,11 +631,11 @@ namespace HorizonForAndroid
                 imgSelectedIndicator.SetImageResource(Android.Resource.Drawable.CheckboxOffBackground);
                 imgSelectedIndicator.SetColorFilter(new Android.Graphics.Color(255, 255, 255, 0));
             }
-            using (var text0 = view.FindViewById<TextView>(Resource.Id.text1))
+            using (var itemText = view.FindViewById<TextView>(Resource.Id.text1))
             {
-                text0.SetText(itemTextForDisplay.GetMaxCharsFromString(70), TextView.BufferType.Normal);
+                itemText.SetText(itemTextForDisplay.GetMaxCharsFromString(70), TextView.BufferType.Normal);
             }
-            using (var text17 = view.FindViewById<TextView>(Resource.Id.itemNoteAndPhotoCountDisplay))
+            using (var noteAndPhotoCountText = view.FindViewById<TextView>(Resource.Id.itemNoteAndPhotoCountDisplay))
             {
                 var extraInformation = string.Empty;
                 // Note.Trim() throws if Note is null. Notes are shown only for items with a
@@ -651,7 +651,7 @@ namespace HorizonForAndroid
                 }
                 // The trim removes the trailing space left after the note when there are no
                 // photos.
-                text17.SetText(extraInformation.Trim(), TextView.BufferType.Normal);
+                noteAndPhotoCountText.SetText(extraInformation.Trim(), TextView.BufferType.Normal);
             }
            
             return view;

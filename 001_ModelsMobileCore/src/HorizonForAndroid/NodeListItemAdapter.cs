@@ -117,8 +117,6 @@ namespace HorizonForAndroid
 
         public void FilterNodes(string filter)
         {
-            List<JSONNode> newItems = new List<JSONNode>();
-
             //Filter always takes place on Original items
             _items = _originalItems.Where(f => f.DisplayText.ToLower().Contains(filter.ToLower()))
                                      .OrderBy(f => f.SortOrder)

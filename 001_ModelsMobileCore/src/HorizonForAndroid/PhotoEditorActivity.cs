@@ -96,10 +96,10 @@ namespace HorizonForAndroid
                 colorButton.Click += colorButton_Click;
             }
 
-            using (Button sizeDiskButton = FindViewById<Button>(Resource.Id.pointerSizeButton))
+            using (Button pointerSizeButton = FindViewById<Button>(Resource.Id.pointerSizeButton))
             {
-                sizeDiskButton.Click -= sizeDiskButton_Click;
-                sizeDiskButton.Click += sizeDiskButton_Click;
+                pointerSizeButton.Click -= pointerSizeButton_Click;
+                pointerSizeButton.Click += pointerSizeButton_Click;
             }
 
             using (Button clearButton = FindViewById<Button>(Resource.Id.clearButton))
@@ -163,7 +163,7 @@ namespace HorizonForAndroid
             }
         }
 
-        void sizeDiskButton_Click(object sender, EventArgs e)
+        void pointerSizeButton_Click(object sender, EventArgs e)
         {
             ToggleSelectedSize();
         }
@@ -195,8 +195,8 @@ namespace HorizonForAndroid
             {
                 // Example: Small on a 1200 by 900 bitmap gives 30 / 100 / 2 * 900 = 135 pixel
                 // radius.
-                case CircleSize.Small: return (CIRCLESMALLSIZEDIAMETERASPERCENTAGE / 100 / 2) * (float)min;
-                case CircleSize.Large: return (CIRCLELARGESIZEDIAMETERASPERCENTAGE / 100 / 2) * (float)min;
+                case CircleSize.Small: return (CIRCLESMALLSIZEDIAMETERASPERCENTAGE / 100 / 2) * min;
+                case CircleSize.Large: return (CIRCLELARGESIZEDIAMETERASPERCENTAGE / 100 / 2) * min;
                 default: return 50;
             }
         }
@@ -376,9 +376,9 @@ namespace HorizonForAndroid
                 colorButton.Click -= colorButton_Click;
             }
 
-            using (Button sizeDiskButton = FindViewById<Button>(Resource.Id.pointerSizeButton))
+            using (Button pointerSizeButton = FindViewById<Button>(Resource.Id.pointerSizeButton))
             {
-                sizeDiskButton.Click -= sizeDiskButton_Click;
+                pointerSizeButton.Click -= pointerSizeButton_Click;
             }
 
             using (Button saveToDiskButton = FindViewById<Button>(Resource.Id.saveToDiskButton))

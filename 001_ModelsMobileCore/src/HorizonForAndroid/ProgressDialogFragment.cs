@@ -13,8 +13,8 @@ namespace HorizonForAndroid
         /// Runtime-invoked constructor required for Xamarin.Android to recreate the Java-side
         /// fragment.
         /// </summary>
-        public ProgressDialogFragment(IntPtr a, global::Android.Runtime.JniHandleOwnership b)
-            : base(a, b)
+        public ProgressDialogFragment(IntPtr handle, global::Android.Runtime.JniHandleOwnership transfer)
+            : base(handle, transfer)
         {
         }
         string _message = string.Empty;

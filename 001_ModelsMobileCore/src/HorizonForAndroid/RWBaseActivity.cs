@@ -280,9 +280,9 @@ namespace HorizonForAndroid
                     // Gets the required nodes still missing for the current inspection. If there
                     // are none, quick entry has nothing to show, so a dialog says all items are
                     // done.
-                    var darkOfficeNodes = _app.ConstructSpeedWriteLogic().GetAllFixedAndSortedMissingRequiredNodes(_app, _app.RWContext.Inspection.InspectionID);
+                    var missingRequiredNodes = _app.ConstructSpeedWriteLogic().GetAllFixedAndSortedMissingRequiredNodes(_app, _app.RWContext.Inspection.InspectionID);
                     
-                    if(darkOfficeNodes.Count == 0)
+                    if(missingRequiredNodes.Count == 0)
                     {
                         RunOnUiThread(() =>
                         {
@@ -434,9 +434,7 @@ namespace HorizonForAndroid
 
             builder.Show();
 
-            var result = await tcs.Task;
-
-            return result;
+            return await tcs.Task;
         }
 
         async Task<bool> PickTitlePagePhoto()
@@ -468,9 +466,7 @@ namespace HorizonForAndroid
                         using (var stream = new MemoryStream())
                         {
                             bitmap.Compress(Bitmap.CompressFormat.Jpeg, 60, stream);
-                            var result = await _app.ConstructTitlePagePhotoService().SetTitlePagePhoto(stream.ToArray(), _app.RWContext.Inspection.InspectionID);
-
-                            return result;
+                            return await _app.ConstructTitlePagePhotoService().SetTitlePagePhoto(stream.ToArray(), _app.RWContext.Inspection.InspectionID);
                         }
                     }
                 }
@@ -515,9 +511,7 @@ namespace HorizonForAndroid
                             using (var stream = new MemoryStream())
                             {
                                 bitmap.Compress(Bitmap.CompressFormat.Jpeg, 60, stream);
-                                var result = await _app.ConstructTitlePagePhotoService().SetTitlePagePhoto(stream.ToArray(), _app.RWContext.Inspection.InspectionID);
-
-                                return result;
+                                return await _app.ConstructTitlePagePhotoService().SetTitlePagePhoto(stream.ToArray(), _app.RWContext.Inspection.InspectionID);
                             }
                         }
                     }
@@ -623,8 +617,8 @@ namespace HorizonForAndroid
                     scanIntent.PutExtra(CardIOActivity.ExtraRequireCardholderName, true);
                     scanIntent.PutExtra(CardIOActivity.ExtraRequireCvv, true);
                     scanIntent.PutExtra(CardIOActivity.ExtraRequirePostalCode, true);
-                    scanIntent.PutExtra(CardIOActivity.ExtraUseCardIologo, false);
-                    scanIntent.PutExtra(CardIOActivity.ExtraHideCardIologo, true);
+                    scanIntent.PutExtra(CardIOActivity.ExtraUseCardioLogo, false);
+                    scanIntent.PutExtra(CardIOActivity.ExtraHideCardioLogo, true);
 
                     // The scan result comes back through OnActivityResult, which forwards the card
                     // fields to CCInfoCollectedComplete.
@@ -859,7 +853,7 @@ namespace HorizonForAndroid
 
         public void ShowProgressNew(string message)
         {
-            var delay = Task.Delay(100);
+            Task.Delay(100);
             Android.Support.V4.App.FragmentTransaction ft = SupportFragmentManager.BeginTransaction();
             ProgressDialogFragment newFragment = new ProgressDialogFragment(message);
             // HideProgressNew finds the fragment by this tag. CommitAllowingStateLoss lets the
@@ -870,7 +864,7 @@ namespace HorizonForAndroid
 
         public void HideProgressNew()
         {
-            var delay = Task.Delay(100);
+            Task.Delay(100);
             try
             {
                 // Only the first fragment with this tag is found, so each call removes one dialog.

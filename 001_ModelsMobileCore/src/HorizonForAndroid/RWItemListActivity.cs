@@ -186,10 +186,6 @@ namespace HorizonForAndroid
                 Toast.MakeText(this, "Deleted",ToastLength.Short).Show();
                 
                 using (var listView = FindViewById<ListView>(Resource.Id.bgListView)) {
-                    var topped = (listView).ScrollY;
-
-                    var leftx = (listView).ScrollX;
-
                     BindAdapterToListView(this, listView);
                 }
 
@@ -324,11 +320,11 @@ namespace HorizonForAndroid
                 _app.LogItemCreateForBackgroundEntryBackupRoutine ();
                 
                 var packageForSync = _app.DataCache.GetPackageWithItemsAwaitingSync ();
-                if (packageForSync.GetCountOfItemsAwaitingSync () > 5) {
+                if (packageForSync.GetCountOfItemsAwaitingSync () > MAX_ENTRIES_BEFORE_AUTOSYNC) {
                     // Autosync is only considered when more than five items wait, so six is the
                     // first count that qualifies. When the skip counter is zero or a multiple of
                     // ten a sync starts; otherwise the counter goes up by one.
-                    if (_skippedAutoSyncs == 0 || (_skippedAutoSyncs % 10) == 0) {
+                    if (_skippedAutoSyncs == 0 || (_skippedAutoSyncs % MAX_SKIPS_BEFORE_RETRY) == 0) {
                         Task.Factory.StartNew (async () => {                            
                             System.Console.Write ("starting autosync!!!");
                             var result = await AutoSync (packageForSync);

@@ -145,9 +145,9 @@ namespace HorizonForAndroid
                 isInBottomLine = _currentInspection.CustomNotesWithData.GetCustomNoteWithDataForClientID(_app.RWContext.ClientSideCustomNotesWithDataID ?? Guid.NewGuid()).IsInBottomLine;
             }
 
-            using (CheckBox s2 = FindViewById<CheckBox>(Resource.Id.recommendationSaveToBottomLineCheckbox))
+            using (CheckBox bottomLineCheckbox = FindViewById<CheckBox>(Resource.Id.recommendationSaveToBottomLineCheckbox))
             {
-                s2.Checked = isInBottomLine;
+                bottomLineCheckbox.Checked = isInBottomLine;
             }
         }
 
@@ -229,9 +229,9 @@ namespace HorizonForAndroid
             cost = (cost + " " + GetCurrentStringValueForSpinnerID(Resource.Id.recommendationTimeCost2)).Trim();
             existingItem.Cost = cost;
 
-            using (CheckBox s2 = FindViewById<CheckBox>(Resource.Id.recommendationSaveToBottomLineCheckbox))
+            using (CheckBox bottomLineCheckbox = FindViewById<CheckBox>(Resource.Id.recommendationSaveToBottomLineCheckbox))
             {
-                existingItem.IsInBottomLine = s2.Checked;
+                existingItem.IsInBottomLine = bottomLineCheckbox.Checked;
             }
 
             existingItem.IsSynced = false;
@@ -268,9 +268,9 @@ namespace HorizonForAndroid
             cost = (cost + " " + GetCurrentStringValueForSpinnerID(Resource.Id.recommendationTimeCost2)).Trim();
             existingItem.Cost = cost;
 
-            using (CheckBox s2 = FindViewById<CheckBox>(Resource.Id.recommendationSaveToBottomLineCheckbox))
+            using (CheckBox bottomLineCheckbox = FindViewById<CheckBox>(Resource.Id.recommendationSaveToBottomLineCheckbox))
             {
-                existingItem.IsInBottomLine = s2.Checked;
+                existingItem.IsInBottomLine = bottomLineCheckbox.Checked;
             }
 
             existingItem.IsSynced = false;

@@ -124,8 +124,8 @@ namespace HorizonForAndroid
                         _context.WindowManager.DefaultDisplay.GetMetrics(metrics);
                         // The 13 is multiplied by ScaledDensity, so the text size follows the
                         // user's font scale.
-                        TextAppearanceSpan tasss = new TextAppearanceSpan("sans-serif", Android.Graphics.TypefaceStyle.Bold, (int)(13 * metrics.ScaledDensity), null, null);
-                        str.SetSpan(tasss, startstring, endstring, SpanTypes.ExclusiveExclusive);
+                        TextAppearanceSpan selectedWordAppearance = new TextAppearanceSpan("sans-serif", Android.Graphics.TypefaceStyle.Bold, (int)(13 * metrics.ScaledDensity), null, null);
+                        str.SetSpan(selectedWordAppearance, startstring, endstring, SpanTypes.ExclusiveExclusive);
                         str.SetSpan(new BackgroundColorSpan(new Color(255, 255, 255, 160)), startstring, endstring, SpanTypes.ExclusiveExclusive);
                         str.SetSpan(new ForegroundColorSpan(new Color(0, 0, 0, 222)), startstring, endstring, SpanTypes.ExclusiveExclusive);
                     }

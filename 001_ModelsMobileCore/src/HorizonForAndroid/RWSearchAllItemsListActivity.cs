@@ -203,10 +203,10 @@ namespace HorizonForAndroid
 
             using (var listView = FindViewById<ListView>(Resource.Id.listView))
             {                
-                var availableMultiFormsAdapter = (RWSearchAllItemsAdapter)listView.Adapter;
+                var searchAdapter = (RWSearchAllItemsAdapter)listView.Adapter;
                 // The position is an index into the currently filtered Items, not into the full
                 // list.
-                var clickedItem = availableMultiFormsAdapter.Items[indexOfItem];
+                var clickedItem = searchAdapter.Items[indexOfItem];
                 
                 _app.RWContext.CategoryID = (clickedItem.CategoryID);
                 _app.RWContext.ClassificationID = (clickedItem.ClassificationID);
@@ -266,12 +266,12 @@ namespace HorizonForAndroid
             // when the skip counter is 0 or a multiple of 10, for example 0, 10 or 20. A failed
             // auto sync moves the counter to 1 (or 11, 21), so the next nine calls skip; a
             // successful sync sets it back to 0.
-            if (packageForSync.GetCountOfItemsAwaitingSync() > 5)
+            if (packageForSync.GetCountOfItemsAwaitingSync() > MAX_ENTRIES_BEFORE_AUTOSYNC)
             {
                 //For some reason this didn't work right after inspection completed.
                 //Basically, we want to wait until a better time.
                 //Only try to sync every 10th time basically.
-                if (_skippedAutoSyncs == 0 || _skippedAutoSyncs % 10 == 0)
+                if (_skippedAutoSyncs == 0 || _skippedAutoSyncs % MAX_SKIPS_BEFORE_RETRY == 0)
                 {
 #pragma warning disable 4014
                     // Fire-and-forget: StartNew with an async lambda returns a Task<Task>; Unwrap
@@ -322,11 +322,11 @@ namespace HorizonForAndroid
             ProcessText(string.Empty);
             using (var listView = FindViewById<ListView>(Resource.Id.listView))
             {
-                var availableMultiFormsAdapter = (RWSearchAllItemsAdapter)listView.Adapter;
+                var searchAdapter = (RWSearchAllItemsAdapter)listView.Adapter;
                 // Clearing empties only the shown Items. OriginalItems stays loaded, so the next
                 // search does not reload the data.
-                availableMultiFormsAdapter.Items = new List<SearchItemForList>(); 
-                availableMultiFormsAdapter.NotifyDataSetChanged();
+                searchAdapter.Items = new List<SearchItemForList>(); 
+                searchAdapter.NotifyDataSetChanged();
                 SetTitlebar();
             }
         }
@@ -352,25 +352,25 @@ namespace HorizonForAndroid
                 listView.Adapter = adapter;
                 listView.ItemClick += listView_ItemClick;
 
-                var SearchItems = FindViewById<EditText>(Resource.Id.searchText);
+                var searchText = FindViewById<EditText>(Resource.Id.searchText);
 
-                SearchItems.TextChanged += (sender, e) =>
+                searchText.TextChanged += (sender, e) =>
                 {
                     // Only text of three or more characters filters the list. Shortening the text
                     // below three characters leaves the last filtered results on screen.
                     if (e.Text.ToString().Length > 2) //3 is min search length
                     {
-                        ((RWSearchAllItemsAdapter)adapter).FilterItemsDelayed(e.Text.ToString()); //Will search after user has stopped typing for a bit. This means there's no search wait time after clicking.
+                        adapter.FilterItemsDelayed(e.Text.ToString()); //Will search after user has stopped typing for a bit. This means there's no search wait time after clicking.
                     }
                 };
 
-                SearchItems.Hint = GetString(Resource.String.InitiatingSearchText);
+                searchText.Hint = GetString(Resource.String.InitiatingSearchText);
                 
                 // Until this completes, OriginalItems is not set, so typing filters nothing. The
                 // hint shows the initiating text during the load.
                 _app.AllItemsForRWSearch = await GetAllItemsForGlobalSearchListAsync();
 
-                SearchItems.Hint = GetString(Resource.String.FilterText);
+                searchText.Hint = GetString(Resource.String.FilterText);
 
                 //Send new data to our adapter
                 adapter.OriginalItems = _app.AllItemsForRWSearch;
@@ -584,8 +584,7 @@ namespace HorizonForAndroid
 
             task.Start();
 
-            var result = await task;
-            return result;
+            return await task;
         }
 
         private void HideKeyboard()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Content.Res;
@@ -192,14 +193,14 @@ namespace HorizonForAndroid
                     {
                         // A row without a ClientID passes a fresh Guid, which matches no stored
                         // entry.
-                        _app.DataCache.InspectionData[jsonInspectionDataIndex] = _app.DataCache.InspectionData[jsonInspectionDataIndex].DeleteCustomNoteWithDataItem(_items[listPosition].ClientID != null ? (Guid)_items[listPosition].ClientID : Guid.NewGuid());
+                        _app.DataCache.InspectionData[jsonInspectionDataIndex] = _app.DataCache.InspectionData[jsonInspectionDataIndex].DeleteCustomNoteWithDataItem(_items[listPosition].ClientID ?? Guid.NewGuid());
                     }
                 }
                 else
                 {
                     if (_items[listPosition].Selected)
                     {
-                        _app.DataCache.InspectionData[jsonInspectionDataIndex] = _app.DataCache.InspectionData[jsonInspectionDataIndex].DeleteNodeWithDataItem(_items[listPosition].ClientID != null ? (Guid)_items[listPosition].ClientID : Guid.NewGuid());
+                        _app.DataCache.InspectionData[jsonInspectionDataIndex] = _app.DataCache.InspectionData[jsonInspectionDataIndex].DeleteNodeWithDataItem(_items[listPosition].ClientID ?? Guid.NewGuid());
                     }
                 }
 
@@ -207,14 +208,11 @@ namespace HorizonForAndroid
                 _app.WriteDataCacheToDisk();
                 _app.LogItemCreateForBackgroundEntryBackupRoutine();
 
-                global::Android.Widget.Toast.MakeText(this, "Deleted", ToastLength.Short).Show();
+                Toast.MakeText(this, "Deleted", ToastLength.Short).Show();
 
                 //Refresh List
                 using (var _itemList = FindViewById<ListView>(Resource.Id.RWSpeedWrite_SelectedItemsList))
                 {
-                    int savedScrollPosition = _itemList.ScrollY;
-                    int savedScrollLeft = _itemList.ScrollX;
-
                     // The list is rebuilt from the saved data so the deleted entry disappears.
                     BindAdapterToListView(this, _itemList, _currentNode.NodeID, _currentNode.CategoryID, _currentNode.ClassificationID);
                 }
@@ -360,13 +358,13 @@ namespace HorizonForAndroid
             // Auto sync runs only when more than 5 items are waiting. It fires while the static
             // skip counter is 0 or a multiple of 10. Since the counter only grows when skipping,
             // once it is 1 it keeps rising and allows a sync at 10, 20 and so on.
-            if (packageForSync.GetCountOfItemsAwaitingSync() > 5)
+            if (packageForSync.GetCountOfItemsAwaitingSync() > MAX_ENTRIES_BEFORE_AUTOSYNC)
             {
-                if (RWBaseActivity._skippedAutoSyncs == 0 || ((RWBaseActivity._skippedAutoSyncs % 10) == 0))
+                if (RWBaseActivity._skippedAutoSyncs == 0 || ((RWBaseActivity._skippedAutoSyncs % MAX_SKIPS_BEFORE_RETRY) == 0))
                 {
                     // The sync runs on a background task. Its faults are only written to the
                     // console and never reach the user.
-                    System.Threading.Tasks.TaskExtensions.Unwrap(System.Threading.Tasks.Task.Factory.StartNew(async () => { await AutoSync(packageForSync); })).ContinueWith(tsk => { var ex = tsk.Exception.Flatten(); ex.Handle(errex => { Console.WriteLine("SpeedWrite ItemClicked AutoSync error:" + errex.Message); return true; }); }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+                    System.Threading.Tasks.Task.Factory.StartNew(async () => { await AutoSync(packageForSync); }).Unwrap().ContinueWith(tsk => { var ex = tsk.Exception.Flatten(); ex.Handle(errex => { Console.WriteLine("SpeedWrite ItemClicked AutoSync error:" + errex.Message); return true; }); }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
                 }
                 else
                 {

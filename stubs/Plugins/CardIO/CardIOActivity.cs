@@ -16,8 +16,8 @@ namespace Card.IO
         public const string ExtraRequireCardholderName = "io.card.payment.requireCardholderName";
         public const string ExtraRequireCvv = "io.card.payment.requireCVV";
         public const string ExtraRequirePostalCode = "io.card.payment.requirePostalCode";
-        public const string ExtraUseCardIologo = "io.card.payment.useCardIOLogo";
-        public const string ExtraHideCardIologo = "io.card.payment.hideLogo";
+        public const string ExtraUseCardioLogo = "io.card.payment.useCardIOLogo";
+        public const string ExtraHideCardioLogo = "io.card.payment.hideLogo";
         /// <summary>The request code the app starts the scan with.</summary>
         public const int RequestScan = 100;
 
