@@ -166,7 +166,7 @@ namespace HorizonMobile.Tests.App
             Assert.True(D.RunUntil(() => D.TopActivity is RWNavActivity && !_h.ProgressShowing));
             Assert.Equal("4 template items applied.", D.LastToast);
             var data = _h.App.DataCache.InspectionData.GetInspectionDataForInspectionID(1001);
-            Assert.Equal(new[] { 11011, 12011, 21011 }, data.NodesWithData.Select(n => (int)n.FK_NodeDropDownItemID).OrderBy(i => i));
+            Assert.Equal(new[] { 11011, 12011, 21011 }, data.NodesWithData.Select(n => n.FK_NodeDropDownItemID).OrderBy(i => i));
             Assert.Equal(13011, data.CustomNotesWithData.Single().FK_CustomNoteID);
             Assert.Contains("The roof was inspected from the ground", _h.App.ConstructHtmlReportBuilder().GetReportDataAsHtml(_h.App, true, _h.App.RWContext.Inspection, data));
 

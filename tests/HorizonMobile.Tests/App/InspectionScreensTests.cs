@@ -15,7 +15,7 @@ using Xunit;
 namespace HorizonMobile.Tests.App
 {
     /// <summary>
-    /// The inspection screens from the categories down to the photo editor (issue 6), on inspection
+    /// The inspection screens from the categories down to the photo editor, on inspection
     /// 1002 of inspector1 unless told: its seed holds "Curled shingles" (node 1102, synced) and the
     /// roof method note (classification 3, node 1301, empty recommendation fields).
     /// </summary>

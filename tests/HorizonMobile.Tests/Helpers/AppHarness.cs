@@ -14,7 +14,7 @@ namespace HorizonMobile.Tests.Helpers
     /// <summary>
     /// The app on the stand-in device for one test: the server back at its seed, a fresh device
     /// data folder, HorizonForAndroidApp booted. Home's start stops at the ServiceStack licence
-    /// line, so StartHome begins behind it (DESIGN.md). Tests using it join ServerFixture.Collection;
+    /// line, so StartHome begins behind it. Tests using it join ServerFixture.Collection;
     /// a new harness per test (the app's container is static, as in one Android process, so its
     /// message hub is made anew here as a new process would).
     /// </summary>
