@@ -698,7 +698,6 @@ namespace HorizonForAndroid
             // From here on, only items still waiting to sync are sent.
             dataCacheForSendToWeb = dataCacheForSendToWeb.GetPackageWithItemsAwaitingSync();
 
-            var serializer = _app.ConstructSerializer();
             dataCacheForSendToWeb.UserID = _app.CurrentUserID;
 
             dataCacheForSendToWeb = _app.ConstructHardwareInfoGetter().AssignDeviceInfoToSyncPackage(dataCacheForSendToWeb);
@@ -810,8 +809,6 @@ namespace HorizonForAndroid
 
             try
             {
-                var serializer = _app.ConstructSerializer();
-
                 packageForSync.UserID = _app.CurrentUserID;
 
                 packageForSync = _app.ConstructHardwareInfoGetter().AssignDeviceInfoToSyncPackage(packageForSync);

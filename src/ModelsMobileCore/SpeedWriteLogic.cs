@@ -36,7 +36,7 @@ namespace ModelsMobileCore
                         NodeID = a.a.node.PK_NodeID,
                         PopulatedID = inspectionData.NodesWithData
                             .Where(i => i.FK_NodeDropDownItemID == a.nodeDDItems.PK_NodeDropDownItemID)
-                            .Select(d => (Guid?)d.PK_NodeWithDataID).FirstOrDefault() ?? Guid.Empty
+                            .Select(d => d.PK_NodeWithDataID).FirstOrDefault() ?? Guid.Empty
                     }).ToList();
 
             // Custom notes follow the same rules as drop-down items but are flagged IsMyItem.
@@ -54,7 +54,7 @@ namespace ModelsMobileCore
                     NodeID = a.a.node.PK_NodeID,
                     PopulatedID = inspectionData.CustomNotesWithData
                         .Where(c => c.FK_CustomNoteID == a.customNote.PK_CustomNoteID)
-                        .Select(d => (Guid?)d.PK_CustomNotesWithDataID).FirstOrDefault() ?? Guid.Empty
+                        .Select(d => d.PK_CustomNotesWithDataID).FirstOrDefault() ?? Guid.Empty
                 });
 
             // Drop-down items always come before custom notes. Within each group the order follows
